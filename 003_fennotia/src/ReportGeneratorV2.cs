@@ -1,7 +1,6 @@
 using iText.Kernel.Utils;
 using iText.Kernel.Pdf;
 using iText.Svg.Converter;
-using iText.Layout;
 
 using System;
 using System.Collections.Generic;

@@ -7,9 +7,7 @@ using System.Text;
 using Newtonsoft.Json;
 using System.Globalization;
 using iText.Kernel.Pdf;
-using iText.Kernel.Pdf.Xobject;
 using iText.Svg.Converter;
-using iText.Svg;
 using Newtonsoft.Json.Linq;
 
 // **用于候医站所使用的生成报告工具类**
@@ -2584,14 +2582,14 @@ namespace fennotia
 
                 if (curDataList[i].UpperData != null && curDataList[i].LowerData != null)
                 {
-                    str += $"<svg width=\"2100\", height=\"910\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+                    str += $"<svg width=\"2100\" height=\"910\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                     str += _DrawSingleTable(curDataList[i], 1900, 420, true);
                     str += "</svg> \n";
                     curY += 910;
                 }
                 else
                 {
-                    str += $"<svg width=\"2100\", height=\"490\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+                    str += $"<svg width=\"2100\" height=\"490\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                     str += _DrawSingleTable(curDataList[i], 1900, 420, false);
                     str += "</svg> \n";
                     curY += 490;
@@ -2690,7 +2688,7 @@ namespace fennotia
             // # 移动报告绘制之前，绘制Title，绘制的方式为
             var str = "";
 
-            str += "<svg width=\"2100\", height=\"170\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+            str += "<svg width=\"2100\" height=\"170\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
 
             if (isShowCyvanexLogo)
             {
@@ -2713,7 +2711,7 @@ namespace fennotia
         private string _DrawToothMovementTail(float y)
         {
             var str = "";
-            str += $"<svg width=\"2100\", height=\"100\" y=\"{y}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+            str += $"<svg width=\"2100\" height=\"100\" y=\"{y}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
             str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 40.ToString() +
                   "\" fill=\"black)\" font-size=\"32\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
             str += "<tspan style=\"fill: red;\">* </tspan>";
