@@ -84,11 +84,16 @@ namespace g3
 
         public void MakeMesh(DMesh3 mesh)
         {
-            int start = mesh.VertexCount;
-            foreach (var p in _points)
-                mesh.AppendVertex(new Vector3d(p.x, p.y, 0), Vector3f.AxisZ);
+            // The two copies of each bridge end become one vertex, so the bridge leaves no seam.
+            var ids = new Dictionary<(double, double), int>();
+            var map = _points.Select(p =>
+            {
+                if (!ids.TryGetValue((p.x, p.y), out int id))
+                    ids[(p.x, p.y)] = id = mesh.AppendVertex(new Vector3d(p.x, p.y, 0), Vector3f.AxisZ);
+                return id;
+            }).ToList();
             foreach (var t in _triangles)
-                mesh.AppendTriangle(start + t[0], start + t[1], start + t[2]);
+                mesh.AppendTriangle(map[t[0]], map[t[1]], map[t[2]]);
         }
 
         // Joins the hole's right-most vertex to the nearest loop vertex that it can see.
