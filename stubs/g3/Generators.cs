@@ -217,7 +217,7 @@ namespace g3
     /// </summary>
     public class MeshExtrudeMesh
     {
-        public DMesh3 Mesh;
+        internal DMesh3 Mesh;
         public Func<Vector3d, Vector3f, int, Vector3d> ExtrudedPositionF;
 
         public MeshExtrudeMesh(DMesh3 mesh)

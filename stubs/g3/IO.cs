@@ -165,7 +165,7 @@ namespace g3
 
     public class WriteMesh
     {
-        public DMesh3 Mesh;
+        internal DMesh3 Mesh;
 
         public WriteMesh(DMesh3 mesh)
         {

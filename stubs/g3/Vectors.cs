@@ -25,7 +25,7 @@ namespace g3
             x = y = z = f;
         }
 
-        public Vector3f(float x, float y, float z)
+        internal Vector3f(float x, float y, float z)
         {
             this.x = x;
             this.y = y;
@@ -89,7 +89,7 @@ namespace g3
         public float g;
         public float b;
 
-        public Colorf(float r, float g, float b)
+        internal Colorf(float r, float g, float b)
         {
             this.r = r;
             this.g = g;
