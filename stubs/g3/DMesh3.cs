@@ -99,13 +99,5 @@ namespace g3
 
         internal Vector3f? GetNormal(int vid) => Normals != null ? Normals[vid] : null;
         internal Colorf? GetColor(int vid) => Colors != null ? Colors[vid] : null;
-
-        internal void Clear(bool normals, bool colors)
-        {
-            Vertices = new List<Vector3d>();
-            Triangles = new List<int[]>();
-            Normals = normals ? new List<Vector3f>() : null;
-            Colors = colors ? new List<Colorf>() : null;
-        }
     }
 }

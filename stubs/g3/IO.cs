@@ -153,10 +153,10 @@ namespace g3
             bool hasColors = r.ReadBoolean();
             var colors = hasColors ? Enumerable.Range(0, nv).Select(_ => new Colorf(r.ReadSingle(), r.ReadSingle(), r.ReadSingle())).ToList() : null;
 
-            mesh.Clear(false, false);
             mesh.Vertices = vertices;
             mesh.Normals = normals;
             mesh.Colors = colors;
+            mesh.Triangles = new List<int[]>();
             int nt = r.ReadInt32();
             for (int i = 0; i < nt; i++)
                 mesh.AppendTriangle(r.ReadInt32(), r.ReadInt32(), r.ReadInt32());
