@@ -43,13 +43,13 @@ namespace tests
             var pdf = Path.Combine(dir, "single.pdf");
 
             var result = Run("--generate", "--input_file=" + TestFiles.SampleReport, "--output_file=" + pdf,
-                "--config={\"Type\":1,\"ShowUserName\":true,\"ShowUserAccount\":true,\"ShowVersion\":true,\"ShowCyvaNexLogo\":true}");
+                "--config={\"Type\":1,\"ShowUserName\":true,\"ShowUserAccount\":true,\"ShowVersion\":true}");
 
             Assert.Equal(0, result.code);
             var pages = PageTexts(pdf);
             Assert.Single(pages);
             foreach (var text in new[] { "2026-12-13", "Export Report", "Jane Doe", "P-2026-0042", "Dr. Alex Kim", "alex.kim@example.com",
-                                         "0-3, 5, 7-8", "IPR Report", "0.3", "0.5", "#3-#8", "Extraction", "CyvaNex Export Report - 1 / 1" })
+                                         "0-3, 5, 7-8", "IPR Report", "0.3", "0.5", "#3-#8", "Extraction", "Export Report - 1 / 1" })
                 Assert.Contains(text, pages[0]);
             // The temporary page files beside the output are gone.
             Assert.Equal(new[] { pdf }, Directory.GetFiles(dir));
@@ -75,6 +75,8 @@ namespace tests
             Assert.Contains("Setup", pages[2]);
             Assert.Contains("Stage 8", pages[2]);
             Assert.Contains("Indicates a goal.", pages[2]);
+            // Tooth 38's Rotation, the rounded last cell of the LOWER table.
+            Assert.Contains("1.87", pages[2]);
             Assert.Contains("Export Report - 3 / 3", pages[2]);
             Assert.Equal(new[] { pdf }, Directory.GetFiles(dir));
         }

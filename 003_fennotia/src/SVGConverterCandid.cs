@@ -2983,6 +2983,7 @@ namespace fennotia
             {
                 for (var j = 0; j < 6; j++)
                 {
+                    var isRoundedCell = false;
                     // 如果正在绘制最后一个数据
                     if (i == 15 && j == 5)
                     {
@@ -3002,10 +3003,11 @@ namespace fennotia
                                 "h " + (-(TableCellWidth - CornerRadius)).ToString() + " " +
                                 "v " + (-TableCellHeight).ToString() + " " +
                                 "z" + "\" fill=\"none\" stroke=\"rgb(229, 231, 235)\" stroke-width=\"2\" /> \n";
-                            continue;
+                            isRoundedCell = true;
                         }
                     }
 
+                    if (!isRoundedCell)
                     table =
                         table +
                         "<path d=\"" +
