@@ -86,6 +86,52 @@ namespace tests
             Assert.Equal(0, all.CachedBounds.Center.y, 6);
         }
 
+        // Two cases read from --input_dir; with no --output_dir every result lands in the working
+        // directory under a bare file name.
+        private class FolderContext : MeshExampleCLIContext
+        {
+            public override void DefineUserInterface(out string programName, out CommandInfo[] commands)
+            {
+                programName = "folder";
+                commands = new[] { new CommandInfo("--center", "", new[] { new ArgumentInfo("--input_dir", "") }) };
+            }
+
+            public override List<CaseInfo> InitializeCaseDataList(Dictionary<string, string> arguments)
+            {
+                return new[] { "box", "other" }.Select(name =>
+                {
+                    var caseInfo = new CaseInfo(name, new Dictionary<string, string> { ["input_file"] = Path.Combine(DataDir, "box.obj") });
+                    caseInfo.OutputData["output_file"] = name + "-centered.obj";
+                    return caseInfo;
+                }).ToList();
+            }
+        }
+
+        [Fact]
+        public void Results_under_bare_names_are_written_and_kept_for_cases_a_run_leaves_out()
+        {
+            var dir = NewCase();
+            var cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                var args = new[] { "--center", "--input_dir=" + Path.Combine(dir, "data") };
+                TestFiles.CaptureConsole(() => Assert.Equal(0, new FolderContext().ExecPipeline(args)));
+                foreach (var file in new[] { "box-VIS.obj", "other-VIS.obj", "other-centered.obj", "ALL-VIS.obj" })
+                    Assert.True(File.Exists(Path.Combine(dir, file)), file);
+
+                // A run limited to box leaves the other case's results alone.
+                var onlyBox = new FolderContext { OnlyProcessCaseNames = new[] { "box" } };
+                TestFiles.CaptureConsole(() => Assert.Equal(0, onlyBox.ExecPipeline(args)));
+                Assert.True(File.Exists(Path.Combine(dir, "other-VIS.obj")));
+                Assert.True(File.Exists(Path.Combine(dir, "other-centered.obj")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
         private class ValuesModule : ResearchModule
         {
             private readonly Dictionary<string, object> _values;
@@ -145,6 +191,8 @@ namespace tests
                 ["frames"] = new List<Frame3f> { frame, Frame3f.Identity },
                 ["frame rows"] = new List<List<Frame3f>> { new() { frame, frame }, new() { Frame3f.Identity, frame } },
                 ["mesh rows"] = new List<List<DMesh3>> { new() { Box(3) }, new() { Box(4) } },
+                ["no mesh rows"] = new List<List<DMesh3>>(),
+                ["no frame rows"] = new List<List<Frame3f>>(),
                 ["point rows"] = new List<List<Vector3d>> { points, new() { new Vector3d(0.3, 0.7, 1.1) } },
                 ["mesh info"] = new MeshInfo(Box(5), frame),
                 ["mesh infos"] = new List<MeshInfo> { new MeshInfo(Box(6), frame), new MeshInfo(Box(7), Frame3f.Identity) },
@@ -155,6 +203,10 @@ namespace tests
             var saved = new ValuesPipeline(new ValuesModule(values));
             TestFiles.CaptureConsole(() => saved.Execute());
             saved.Save(dir);
+
+            // The pipeline hands out the data itself, as a module does.
+            Assert.Equal(42, saved.GetOutput("int"));
+            Assert.Equal(frame, saved.GetOutput("frame"));
 
             var module = new ValuesModule(new Dictionary<string, object>());
             TestFiles.CaptureConsole(() => new ValuesPipeline(module).Load(dir));
@@ -173,6 +225,8 @@ namespace tests
             Assert.Equal(new List<Frame3f> { frame, Frame3f.Identity }, module.GetOutput("frames"));
             var frameRows = (List<List<Frame3f>>)module.GetOutput("frame rows");
             Assert.Equal(new[] { frame, frame, Frame3f.Identity, frame }, frameRows.SelectMany(r => r));
+            Assert.Empty((List<List<DMesh3>>)module.GetOutput("no mesh rows"));
+            Assert.Empty((List<List<Frame3f>>)module.GetOutput("no frame rows"));
             var meshRows = (List<List<DMesh3>>)module.GetOutput("mesh rows");
             Assert.Equal(new[] { Bytes(Box(3)), Bytes(Box(4)) }, meshRows.SelectMany(r => r).Select(Bytes));
             var pointRows = (List<List<Vector3d>>)module.GetOutput("point rows");

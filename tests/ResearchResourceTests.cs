@@ -38,6 +38,12 @@ namespace tests
             Assert.Equal(2 * a.VertexCount, aGapA.VertexCount);
             // Extruded to the thickness given, after scaling.
             Assert.Equal(0.5, a.CachedBounds.Max.z - a.CachedBounds.Min.z, 6);
+
+            // An i is a stem and a dot, two polygons: both are extruded.
+            var parts = font.GetCharacter('i');
+            Assert.True(parts.Length > 1);
+            var ys = parts.SelectMany(p => p.Outer.Vertices).Select(v => v.y * 0.2).ToList();
+            Assert.Equal(ys.Max() - ys.Min(), ResearchUtil.Generate3DLetters("i", font, 0.2f, 0.5f).CachedBounds.Height, 4);
         }
 
         [Fact]

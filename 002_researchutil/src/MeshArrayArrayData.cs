@@ -65,8 +65,8 @@ namespace research_util
             List<List<DMesh3>> arrarr = Data;
             int outterCount = arrarr.Count;
             // Only the first row's length is written, so every row must have that length. An empty
-            // outer list makes First() throw.
-            int innerCount = arrarr.First().Count;
+            // outer list writes an inner count of zero.
+            int innerCount = outterCount > 0 ? arrarr.First().Count : 0;
             writer.Write(outterCount);
             writer.Write(innerCount);
             for (int i = 0; i < outterCount; ++i) {

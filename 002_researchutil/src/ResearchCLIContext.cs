@@ -94,16 +94,6 @@ namespace research_util
             }
 
             list_cases = InitializeCaseDataList(arguments);
-            foreach (var caseData in list_cases)
-            {
-                // Paths are set and old results are cleared for every case before the name filter
-                // and the cap below, so previous results of cases not processed in this run are
-                // deleted too.
-                caseData.CacheDataDir = Path.Combine(ResultDir, caseData.CaseName + "-CACHE");
-                caseData.VisFile = Path.Combine(ResultDir, caseData.CaseName + "-VIS.obj");
-
-                caseData.ClearResult(ClearPreviousResultCaches);
-            }
 
             // for debugging
 
@@ -116,6 +106,16 @@ namespace research_util
             // cap on n cases
             if (ProcessCaseN < list_cases.Count)
                 list_cases = list_cases.GetRange(0, ProcessCaseN);
+
+            foreach (var caseData in list_cases)
+            {
+                // Paths are set and old results are cleared after the name filter and the cap
+                // above, so previous results of cases not processed in this run are kept.
+                caseData.CacheDataDir = Path.Combine(ResultDir, caseData.CaseName + "-CACHE");
+                caseData.VisFile = Path.Combine(ResultDir, caseData.CaseName + "-VIS.obj");
+
+                caseData.ClearResult(ClearPreviousResultCaches);
+            }
 
             // iterating over cases
             for (int i = 0; i < list_cases.Count; i++)

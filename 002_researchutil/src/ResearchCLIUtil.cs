@@ -219,7 +219,9 @@ namespace research_util
         public static void WriteColorMesh(string str_obj_file, DMesh3 mesh)
         {
             // visualize the colored mesh
-            Directory.CreateDirectory(Path.GetDirectoryName(str_obj_file));
+            var dir_name = Path.GetDirectoryName(str_obj_file);
+            if (!String.IsNullOrEmpty(dir_name))
+                Directory.CreateDirectory(dir_name);
 
 
             var write_meshes = new List<WriteMesh> { new WriteMesh(mesh) };
@@ -254,7 +256,7 @@ namespace research_util
 
             proc.StartInfo.FileName = exePath;
 
-            proc.StartInfo.Arguments = str_file;
+            proc.StartInfo.ArgumentList.Add(str_file);
 
             proc.Start();
             proc.WaitForExit();

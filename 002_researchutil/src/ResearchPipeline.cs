@@ -54,7 +54,7 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
 
     public object? GetOutput(string data_name) {
         if ( PipelineOutputDataItems.ContainsKey(data_name) ) {
-            return PipelineOutputDataItems[data_name];
+            return PipelineOutputDataItems[data_name].GetData();
         }
         return null;
     }
@@ -205,11 +205,15 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
             
             var fs = new FileStream(file_path, FileMode.Open);
             var reader = new BinaryReader(fs);
-            Modules[k].Restore(ref reader);
-            reader.Close();
-            reader.Dispose();
-            fs.Close();
-            fs.Dispose();
+            try {
+                Modules[k].Restore(ref reader);
+            }
+            finally {
+                reader.Close();
+                reader.Dispose();
+                fs.Close();
+                fs.Dispose();
+            }
         }
     }
 

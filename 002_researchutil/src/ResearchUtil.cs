@@ -70,22 +70,25 @@ public class ResearchUtil {
             // Missing characters and spaces become empty meshes but keep their slot, so spacing
             // stays even.
             if ( font.HasCharacter(c) && ' ' != c ) {
-                var generalPoly = font.GetCharacter(c)[0].Duplicate();
-                var poly_gen = new TriangulatedPolygonGenerator();
-                poly_gen.Polygon = generalPoly;
-                poly_gen.Generate();
+                // Each separate part of the glyph, such as the dot of an i, is its own polygon.
+                foreach ( var charPoly in font.GetCharacter(c) ) {
+                    var generalPoly = charPoly.Duplicate();
+                    var poly_gen = new TriangulatedPolygonGenerator();
+                    poly_gen.Polygon = generalPoly;
+                    poly_gen.Generate();
 
-                var poly_mesh = new DMesh3();
-                poly_gen.MakeMesh(poly_mesh);
-                MeshTransforms.Scale(poly_mesh, scale_ratio);
-                var mesh_extude = new MeshExtrudeMesh(poly_mesh);
-                // Thickness is applied after scaling, so scale_ratio does not shrink it.
-                mesh_extude.ExtrudedPositionF = (v, n, vid) => v + thickness * n;
-                mesh_extude.Extrude();
-                // The offset comes after scaling, so letters sit 7 units apart whatever
-                // scale_ratio is: "AB" places letters at x = 0 and 7.
-                MeshTransforms.Translate(poly_mesh, Vector3d.AxisX * LETTER_GAP * k);
-                meshes.Add(poly_mesh);
+                    var poly_mesh = new DMesh3();
+                    poly_gen.MakeMesh(poly_mesh);
+                    MeshTransforms.Scale(poly_mesh, scale_ratio);
+                    var mesh_extude = new MeshExtrudeMesh(poly_mesh);
+                    // Thickness is applied after scaling, so scale_ratio does not shrink it.
+                    mesh_extude.ExtrudedPositionF = (v, n, vid) => v + thickness * n;
+                    mesh_extude.Extrude();
+                    // The offset comes after scaling, so letters sit 7 units apart whatever
+                    // scale_ratio is: "AB" places letters at x = 0 and 7.
+                    MeshTransforms.Translate(poly_mesh, Vector3d.AxisX * LETTER_GAP * k);
+                    meshes.Add(poly_mesh);
+                }
             }
             else {
                 meshes.Add(new DMesh3(true));
@@ -102,7 +105,9 @@ public class ResearchUtil {
 
     public static void WriteColorObjMesh(string obj_file, DMesh3 mesh) {
         // dump visualization as an obj mesh with colors
-        Directory.CreateDirectory(Path.GetDirectoryName(obj_file));
+        var dir_name = Path.GetDirectoryName(obj_file);
+        if ( !string.IsNullOrEmpty(dir_name) )
+            Directory.CreateDirectory(dir_name);
         List<WriteMesh> visMesh = new();
         visMesh.Add(new WriteMesh(mesh));
         var objOpts = WriteOptions.Defaults;

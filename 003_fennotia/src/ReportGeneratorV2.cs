@@ -29,6 +29,8 @@ namespace fennotia
                 case ReportType.MultiView:
                     svgConverter = new SVGConverterCandid(config);
                     break;
+                default:
+                    throw new ArgumentException("Unknown report type: " + config.Type, nameof(config));
             }
 
             // Each string becomes one SVG file and one intermediate PDF; list order is the page
@@ -45,7 +47,7 @@ namespace fennotia
                 .Select(i => Path.Combine(temp_dir, $"{temp_prefix}{i}.svg")).ToList();
 
             List<string> pdfFileNames = svgFileNames
-                .Select(s => s.Replace(".svg", ".pdf")).ToList();
+                .Select(s => Path.ChangeExtension(s, ".pdf")).ToList();
 
             for (int i = 0; i < svgFileNames.Count; i++)
             {

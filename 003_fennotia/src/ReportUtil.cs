@@ -4,8 +4,8 @@ using Newtonsoft.Json;
 namespace fennotia
 {
     /// <summary>
-    /// Each reader catches every exception, writes message and stack trace to the console and
-    /// returns a new empty object. Callers therefore cannot tell bad input from an empty section.
+    /// Each reader writes the message and stack trace of a parse error to the console and throws
+    /// it on, so that bad input is not mistaken for an empty section.
     /// </summary>
     public class ReportUtil
     {
@@ -20,7 +20,7 @@ namespace fennotia
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message + ex.StackTrace);
-                return new MovementReportInfoData();
+                throw;
             }
         }
 
@@ -33,7 +33,7 @@ namespace fennotia
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message + ex.StackTrace);
-                return new IPRReportInfoData();
+                throw;
             }
         }
 
@@ -46,7 +46,7 @@ namespace fennotia
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message + ex.StackTrace);
-                return new PatientReportInfoData();
+                throw;
             }
         }
 
@@ -59,7 +59,7 @@ namespace fennotia
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message + ex.StackTrace);
-                return new CyvanexPatientReportInfoData();
+                throw;
             }
         }
     }

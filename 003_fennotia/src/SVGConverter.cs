@@ -98,9 +98,9 @@ namespace fennotia
             SVGData = new SVGDataInfo();
             PreProcessingPositionInfo(PreProcessingOffset);
 
-            // _reportData is static. An empty jsonString keeps whatever the last non-empty call
-            // parsed, shared across all instances. Before any parse has set it, the empty list
-            // below is returned.
+            // _reportData is static and shared across all instances, so it is cleared first: an
+            // empty jsonString gives the empty list below instead of the last call's report.
+            _reportData = null;
             if(!string.IsNullOrEmpty(jsonString))
             {
                 _reportData = ReportUtil.ReadPatientReportDataJson(jsonString);
@@ -109,7 +109,18 @@ namespace fennotia
             {
                 return new List<string>();
             }
-            return _DrawSvgContentForCandid();
+            // SVG numbers and the report's values use '.' as decimal mark whatever the machine's
+            // culture; the caller's culture is restored afterwards.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                return _DrawSvgContentForCandid();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
 
         private List<string> _DrawSvgContentForCandid()
@@ -356,7 +367,7 @@ namespace fennotia
                 {
                     result.Add(input.Substring(start, i - start));
                     start = i;
-                    allLength = 0;
+                    allLength = charLength;
                 }
                 else
                 {
@@ -1690,7 +1701,8 @@ namespace fennotia
                     {
                         centerPoint = SVGData.ToothImageCenterPointsReverse[midToothISO];
                     }
-                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midToothISO] > 0 || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midToothISO] == true)
+                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midToothISO] > 0 || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midToothISO] == true
+                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
                     {
                         // This moves the line by the same 20 (-15 - 10/2) that _DrawPontic moves a
                         // crowded P icon, so the line still meets the icon.
@@ -1742,7 +1754,8 @@ namespace fennotia
                     {
                         centerPoint = SVGData.ToothImageCenterPointsReverse[midToothISO];
                     }
-                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midToothISO] > 0 || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midToothISO] == true)
+                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midToothISO] > 0 || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midToothISO] == true
+                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
                     {
                         centerPoint += new System.Numerics.Vector2(-15 - offset / 2, -5);
                     }
@@ -1810,7 +1823,7 @@ namespace fennotia
             // Redraws one chart tooth for the legend at 0.4 scale. Each point maps as x' = (x -
             // 700) * 0.4 + horiOffset and y' = (y - 150) * 0.4 + vertOffset, so x = 750 becomes 20
             // + horiOffset. Values after the first pair are truncated to int before scaling.
-            pathsStr += "<path d=\"M  " + ((SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)][0] - 700) * 0.4 + horiOffset) + " " + ((SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)][1] - 150) * 0.4 + vertOffset) + " Q ";
+            pathsStr += "<path d=\"M  " + ((SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)][0] - 700) * 0.4 + horiOffset) + " " + ((SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)][1] - 150) * 0.4 + vertOffset) + " C ";
             for (int j = 2; j < SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)].Count; j++)
             {
                 var tempPoint = 0.0;

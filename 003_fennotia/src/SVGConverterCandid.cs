@@ -243,6 +243,9 @@ namespace fennotia
             PreProcessingPositionInfo(PreProcessingOffset);
 
             // 根据Json文件生成报告所需要的信息
+            // _reportData is static, so it is cleared first: an empty jsonString gives the empty
+            // list below instead of the last call's report.
+            _reportData = null;
             if (!string.IsNullOrEmpty(jsonString))
             {
                 _reportData = ReportUtil.ReadPatientReportDataJson(jsonString);
@@ -254,7 +257,18 @@ namespace fennotia
             }
 
 
-            return _DrawSvgContentForCandid();
+            // SVG numbers and the movement values use '.' as decimal mark whatever the machine's
+            // culture; the caller's culture is restored afterwards.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            try
+            {
+                return _DrawSvgContentForCandid();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         // 根据Setup导出的Data绘制SVG
@@ -561,7 +575,7 @@ namespace fennotia
                 {
                     returnList.Add(input.Substring(startIndex, i - startIndex));
                     startIndex = i;
-                    curLength = 0;
+                    curLength = strLength;
                 }
             }
 
@@ -851,6 +865,7 @@ namespace fennotia
                 str += DrawDate(PageWidth - MarginLeft, 30);
                 str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 160.ToString() +
                       "\" fill=\"black\" font-size=\"48\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
+                str += "Tooth Movement Report";
                 str += "</text> \n";
                 str += "</svg> \n";
                 curY += 170;
@@ -861,7 +876,6 @@ namespace fennotia
                 str += "<svg width=\"2100\" height=\"100\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                 str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 80.ToString() +
                       "\" fill=\"black\" font-size=\"48\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
-                str += "Tooth Movement Report";
                 str += "</text> \n";
                 str += "</svg> \n";
                 curY += 100;
@@ -2306,12 +2320,13 @@ namespace fennotia
                         toothCenter = SVGData.ToothImageCenterPointsReverse[midTeethIndex];
                     }
 
-                    // When the middle tooth also carries an attachment or a bite stop, _DrawPontic
-                    // draws the smaller P icon at X − 15 − 5. The leader is moved by the same −20
+                    // When the middle tooth also carries an attachment or a bite stop, or is missing,
+                    // _DrawPontic draws the smaller P icon at X − 15 − 5. The leader is moved by the same −20
                     // (−15 − distance/2) so that it still ends on the icon. Change both offsets
                     // together.
                     if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midTeethIndex] > 0
-                        || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midTeethIndex])
+                        || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midTeethIndex]
+                        || (isReverse ? SVGData.MissingToothCookbookReverse[midTeethIndex] : SVGData.MissingToothCookbook[midTeethIndex]))
                     {
                         toothCenter += new Vector2(-15 - distance / 2, 0);
                     }
@@ -2373,7 +2388,8 @@ namespace fennotia
                     }
 
                     if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midTeethIndex] > 0
-                        || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midTeethIndex])
+                        || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midTeethIndex]
+                        || (isReverse ? SVGData.MissingToothCookbookReverse[midTeethIndex] : SVGData.MissingToothCookbook[midTeethIndex]))
                     {
                         toothCenter += new Vector2(-15 - distance / 2, -5);
                     }
@@ -2474,7 +2490,7 @@ namespace fennotia
                           700) * 0.4 + horiOffset).ToString() + " "
                       + ((SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)][1] -
                           150) * 0.4 + vertOffset).ToString()
-                      + " Q ";
+                      + " C ";
             for (var i = 2;
                  i < SVGData.ToothSVGBackgroundPathWayPoints[SVGData.ToothPointOutlineToToothIndex.IndexOf(toothIndex)].Count;
                  i++)

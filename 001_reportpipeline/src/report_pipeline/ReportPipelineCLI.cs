@@ -20,9 +20,9 @@ namespace report_pipeline
             ReportPipelineInput input = this.GetGlobalDataObject<ReportPipelineInput>();
 
             string htmlCoderReportSource = File.ReadAllText(input.InputFile);
-            // Replaces every ".svg" substring, case-sensitively, not only a trailing extension:
-            // "out.svg" becomes "out.pdf", while "out.pdf" passes through unchanged.
-            string fileName = input.OutputFile.Replace(".svg", ".pdf");
+            // Replaces a trailing ".svg" extension, case-sensitively, and no other part of the
+            // path: "out.svg" becomes "out.pdf", while "out.pdf" passes through unchanged.
+            string fileName = Path.GetExtension(input.OutputFile) == ".svg" ? Path.ChangeExtension(input.OutputFile, ".pdf") : input.OutputFile;
 
             //将report config从json格式恢复成ReportConfig对象.
             ReportConfig? reportConfig = JsonConvert.DeserializeObject<ReportConfig>(input.ConfigJson);
