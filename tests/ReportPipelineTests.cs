@@ -34,6 +34,13 @@ namespace tests
             var noConfig = Run("--generate", "--input_file=" + TestFiles.SampleReport, "--output_file=out.pdf");
             Assert.Equal(-1, noConfig.code);
             Assert.Contains("USAGE:", noConfig.output);
+
+            // A config that names no report type stops on that, and writes nothing.
+            var dir = TestFiles.NewDir();
+            var noType = Assert.Throws<ArgumentException>(() => Run("--generate", "--input_file=" + TestFiles.SampleReport,
+                "--output_file=" + Path.Combine(dir, "out.pdf"), "--config={\"ShowVersion\":true}"));
+            Assert.Contains("report type", noType.Message);
+            Assert.Empty(Directory.GetFiles(dir));
         }
 
         [Fact]

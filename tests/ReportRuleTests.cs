@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using fennotia;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -41,6 +43,51 @@ namespace tests
                 Assert.Equal("2, 2", convert(new List<int> { 2, 2 }));
                 Assert.Equal("Not Selected", convert(null));
                 Assert.Equal("Not Selected", convert(new List<int>()));
+            }
+        }
+
+        [Fact]
+        public void Malformed_json_fails_every_reader_and_no_text_reuses_no_earlier_report()
+        {
+            const string bad = "{\"PatientReportInfoData\": [1, 2";
+            TestFiles.CaptureConsole(() =>
+            {
+                Assert.ThrowsAny<JsonException>(() => ReportUtil.ReadPatientReportDataJson(bad));
+                Assert.ThrowsAny<JsonException>(() => ReportUtil.ReadPatientReportInfoDataJson(bad));
+                Assert.ThrowsAny<JsonException>(() => ReportUtil.ReadIprDataJson(bad));
+                Assert.ThrowsAny<JsonException>(() => ReportUtil.ReadMovementDataJson(bad));
+            });
+
+            foreach (var type in new[] { ReportType.SingleView, ReportType.MultiView })
+            {
+                Assert.NotEmpty(Svg(type));
+                var config = new ReportConfig { Type = type };
+                ISVGConverter converter = type == ReportType.SingleView ? new SVGConverter(config) : new SVGConverterCandid(config);
+                Assert.Empty(converter.GenerateSVGData(""));
+            }
+        }
+
+        [Fact]
+        public void Pages_are_the_same_under_a_comma_decimal_culture()
+        {
+            var json = File.ReadAllText(TestFiles.SampleReport);
+            var config = new ReportConfig { ExportToothMovementInfo = true };
+            string Pages(ISVGConverter converter) => string.Join("\n", converter.GenerateSVGData(json));
+            var single = Pages(new SVGConverter(config));
+            var multi = Pages(new SVGConverterCandid(config));
+
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(single, Pages(new SVGConverter(config)));
+                Assert.Equal(multi, Pages(new SVGConverterCandid(config)));
+                // The caller's culture is left as it was.
+                Assert.Equal("de-DE", CultureInfo.CurrentCulture.Name);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

@@ -865,7 +865,6 @@ namespace fennotia
                 str += DrawDate(PageWidth - MarginLeft, 30);
                 str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 160.ToString() +
                       "\" fill=\"black\" font-size=\"48\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
-                str += "Tooth Movement Report";
                 str += "</text> \n";
                 str += "</svg> \n";
                 curY += 170;
@@ -876,6 +875,7 @@ namespace fennotia
                 str += "<svg width=\"2100\" height=\"100\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                 str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 80.ToString() +
                       "\" fill=\"black\" font-size=\"48\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
+                str += "Tooth Movement Report";
                 str += "</text> \n";
                 str += "</svg> \n";
                 curY += 100;
