@@ -9,7 +9,8 @@ namespace fennotia
     {
         private readonly bool _exportToothMovementInfo;
         /// <summary>
-        /// Static, so the parsed report is shared by all instances and persists between calls.
+        /// Static, so the parsed report is shared by all instances; each GenerateSVGData call
+        /// replaces it.
         /// </summary>
         private static CyvanexPatientReportInfoData _reportData;
         private string _htmlContent;
