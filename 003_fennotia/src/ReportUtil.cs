@@ -9,13 +9,11 @@ namespace fennotia
     /// </summary>
     public class ReportUtil
     {
-        public static MovementReportInfoData ReadMovementDataJson(string jsonPath)
+        public static MovementReportInfoData ReadMovementDataJson(string jsonString)
         {
             try
             {
-                // The argument is parsed directly as JSON text; no file is opened despite the
-                // parameter name.
-                return JsonConvert.DeserializeObject<MovementReportInfoData>(jsonPath);
+                return JsonConvert.DeserializeObject<MovementReportInfoData>(jsonString);
             }
             catch (Exception ex)
             {
@@ -24,11 +22,11 @@ namespace fennotia
             }
         }
 
-        public static IPRReportInfoData ReadIprDataJson(string jsonPath)
+        public static IPRReportInfoData ReadIprDataJson(string jsonString)
         {
             try
             {
-                return JsonConvert.DeserializeObject<IPRReportInfoData>(jsonPath);
+                return JsonConvert.DeserializeObject<IPRReportInfoData>(jsonString);
             }
             catch (Exception ex)
             {
@@ -37,11 +35,11 @@ namespace fennotia
             }
         }
 
-        public static PatientReportInfoData ReadPatientReportInfoDataJson(string jsonPath)
+        public static PatientReportInfoData ReadPatientReportInfoDataJson(string jsonString)
         {
             try
             {
-                return JsonConvert.DeserializeObject<PatientReportInfoData>(jsonPath);
+                return JsonConvert.DeserializeObject<PatientReportInfoData>(jsonString);
             }
             catch (Exception ex)
             {
@@ -50,11 +48,11 @@ namespace fennotia
             }
         }
 
-        public static CyvanexPatientReportInfoData ReadPatientReportDataJson(string jsonPath)
+        public static CyvanexPatientReportInfoData ReadPatientReportDataJson(string jsonString)
         {
             try
             {
-                return JsonConvert.DeserializeObject<CyvanexPatientReportInfoData>(jsonPath);
+                return JsonConvert.DeserializeObject<CyvanexPatientReportInfoData>(jsonString);
             }
             catch (Exception ex)
             {

@@ -19,7 +19,7 @@ namespace report_pipeline
             //取得输入信息.
             ReportPipelineInput input = this.GetGlobalDataObject<ReportPipelineInput>();
 
-            string htmlCoderReportSource = File.ReadAllText(input.InputFile);
+            string reportJson = File.ReadAllText(input.InputFile);
             // Replaces a trailing ".svg" extension, case-sensitively, and no other part of the
             // path: "out.svg" becomes "out.pdf", while "out.pdf" passes through unchanged.
             string fileName = Path.GetExtension(input.OutputFile) == ".svg" ? Path.ChangeExtension(input.OutputFile, ".pdf") : input.OutputFile;
@@ -28,7 +28,7 @@ namespace report_pipeline
             ReportConfig? reportConfig = JsonConvert.DeserializeObject<ReportConfig>(input.ConfigJson);
 
             // A null config, from JSON text "null", is passed to the generator unchanged.
-            ReportGeneratorV2.GeneratePDFReport(fileName, htmlCoderReportSource, reportConfig);
+            ReportGeneratorV2.GeneratePDFReport(fileName, reportJson, reportConfig);
 
             return 0;
         }
@@ -66,7 +66,7 @@ namespace report_pipeline
             // The indexer throws KeyNotFoundException when an option is absent.
             string? input_file = arguments["--input_file"];
             string? output_file = arguments["--output_file"];
-            string? config_file = arguments["--config"];
+            string? config_json = arguments["--config"];
 
             List<CaseInfo> caseList = new List<CaseInfo>();
             CaseInfo caseInfo = new CaseInfo();
@@ -74,7 +74,7 @@ namespace report_pipeline
 
             caseInfo.InputData["input_file"] = input_file;
             caseInfo.InputData["output_file"] = output_file;
-            caseInfo.InputData["config"] = config_file;
+            caseInfo.InputData["config"] = config_json;
 
             caseList.Add(caseInfo);
             return caseList;
