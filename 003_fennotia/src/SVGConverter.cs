@@ -116,7 +116,7 @@ namespace fennotia
             System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             try
             {
-                return _DrawSvgContentForCandid();
+                return _DrawSvgContent();
             }
             finally
             {
@@ -124,7 +124,7 @@ namespace fennotia
             }
         }
 
-        private List<string> _DrawSvgContentForCandid()
+        private List<string> _DrawSvgContent()
         {
             var resultStrs = new List<string>();
             var totalPageCount = 1;
@@ -139,8 +139,8 @@ namespace fennotia
             // tag before the call would read the height left over from the previous step.
             var insertPos = svgDataBuilder.Length;
             svgDataBuilder.Append(_DrawReportInfos(_showCyvaNexLogo));
-            string extractToothSVGString = string.Format($"<svg width=\"2100\" height=\"{CultivatedHeight}\">\n");
-            svgDataBuilder.Insert(insertPos, extractToothSVGString);
+            string headerSvgString = $"<svg width=\"2100\" height=\"{CultivatedHeight}\">\n";
+            svgDataBuilder.Insert(insertPos, headerSvgString);
             svgDataBuilder.AppendLine("</svg>");
 
             // 第二部分 Feature View
@@ -148,7 +148,7 @@ namespace fennotia
             svgDataBuilder.Append(_DrawFeaturesReportSvg());
             // The feature section starts where the report header ended, so it moves down by any
             // extraPositionOffset.
-            var resultStr = string.Format($"<svg width=\"2100\" height=\"{PageHeight - 200}\" y=\"{CultivatedHeight}\">\n");
+            var resultStr = $"<svg width=\"2100\" height=\"{PageHeight - 200}\" y=\"{CultivatedHeight}\">\n";
             svgDataBuilder.Insert(insertPos, resultStr);
             svgDataBuilder.AppendLine("</svg>");
 
@@ -215,7 +215,7 @@ namespace fennotia
             // The box width is the widest label plus the widest content plus a 40 margin, capped
             // at 900. With the labels shown, labelMaxLen is 284 from "Dental Notation". A 300-wide
             // content then gives 624.
-            var maxIprWidth = Math.Min(maxItemLen + CELL_WIDTH, MAX_WIDTH);
+            var boxWidth = Math.Min(maxItemLen + CELL_WIDTH, MAX_WIDTH);
             var extraLineHeight = 0;
 
             // Until now, maxItemLen 代表的是单行答错能容纳的最大长度，可多行
@@ -225,18 +225,18 @@ namespace fennotia
             // shown they sit at indexes 1 and 2; without it, at 0 and 1. Only these two are
             // counted as able to wrap; every other row counts as one line.
             var needExtraIndex = _showVersion ? 1 : 0;
-            var setupVersionlengh = SVGConverter._GetLength(infoContentsList[needExtraIndex]);
-            var upperStageLength = SVGConverter._GetLength(infoContentsList[needExtraIndex + 1]);
+            var upperStageLength = SVGConverter._GetLength(infoContentsList[needExtraIndex]);
+            var lowerStageLength = SVGConverter._GetLength(infoContentsList[needExtraIndex + 1]);
 
             var maxRowLen = 0f;
             var itemWidth = 0f;
-            maxRowLen = maxIprWidth;
+            maxRowLen = boxWidth;
             // The content column starts labelMaxLen in from the box edge, so this is the width
             // each content line may use before it wraps.
             itemWidth = maxRowLen - labelMaxLen;
             contentLineCount += infoTipsList.Count - 2;
-            contentLineCount += (int) Math.Ceiling(setupVersionlengh/itemWidth);
             contentLineCount += (int) Math.Ceiling(upperStageLength/itemWidth);
+            contentLineCount += (int) Math.Ceiling(lowerStageLength/itemWidth);
 
             // Each content line is given 1.5 cell heights (60), plus half a line of padding. The
             // box is never shorter than one line per label. With 4 unwrapped rows this gives 60 *
@@ -254,7 +254,7 @@ namespace fennotia
             var BORDER_PADDING = 5;
 
             // 4 borders
-            var tableStartPositionX = PageWidth - MarginLeft - maxIprWidth;
+            var tableStartPositionX = PageWidth - MarginLeft - boxWidth;
             // 额外高度
             IPR_LOWER_LINE_POS += extraPositionOffset;
 
@@ -274,16 +274,16 @@ namespace fennotia
             CultivatedHeight += 600 + extraPositionOffset;
             // 4 corner
             svgData += "<path d=\"M " + tableStartPositionX + " " + (currentTableStartPosY + 30) + " v -20 a 20, 20 0, 0, 1, 10, -10 h 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
-            svgData += "<path d=\"M " + (tableStartPositionX + maxIprWidth - 30) + " " + currentTableStartPosY + " h 20 a 20, 20 0, 0, 1, 10, 10 v 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
-            svgData += "<path d=\"M " + (tableStartPositionX + maxIprWidth) + " " + (currentTableStartPosY + maxHeightV - 30) + " v 20 a 20, 20 0, 0, 1, -10, 10 h -20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
+            svgData += "<path d=\"M " + (tableStartPositionX + boxWidth - 30) + " " + currentTableStartPosY + " h 20 a 20, 20 0, 0, 1, 10, 10 v 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
+            svgData += "<path d=\"M " + (tableStartPositionX + boxWidth) + " " + (currentTableStartPosY + maxHeightV - 30) + " v 20 a 20, 20 0, 0, 1, -10, 10 h -20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
             svgData += "<path d=\"M " + (tableStartPositionX + 30) + " " + (currentTableStartPosY + maxHeightV) + " h -20 a 20, 20 0, 0, 1, -10, -10 v -20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
             // 4 lines
-            svgData += "<path d=\"M " + (tableStartPositionX + 50) + " " + currentTableStartPosY + " L " + (tableStartPositionX + maxIprWidth - 50) + " " + currentTableStartPosY + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
-            svgData += "<path d=\"M " + (tableStartPositionX + maxIprWidth) + " " + (currentTableStartPosY + 50) + " L " + (tableStartPositionX + maxIprWidth) + " " + (currentTableStartPosY + maxHeightV - 50) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
-            svgData += "<path d=\"M " + (tableStartPositionX + 50) + " " + (currentTableStartPosY + maxHeightV) + " L " + (tableStartPositionX + maxIprWidth - 50) + " " + (currentTableStartPosY + maxHeightV) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
+            svgData += "<path d=\"M " + (tableStartPositionX + 50) + " " + currentTableStartPosY + " L " + (tableStartPositionX + boxWidth - 50) + " " + currentTableStartPosY + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
+            svgData += "<path d=\"M " + (tableStartPositionX + boxWidth) + " " + (currentTableStartPosY + 50) + " L " + (tableStartPositionX + boxWidth) + " " + (currentTableStartPosY + maxHeightV - 50) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
+            svgData += "<path d=\"M " + (tableStartPositionX + 50) + " " + (currentTableStartPosY + maxHeightV) + " L " + (tableStartPositionX + boxWidth - 50) + " " + (currentTableStartPosY + maxHeightV) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
             svgData += "<path d=\"M " + tableStartPositionX + " " + (currentTableStartPosY + 50) + " L " + tableStartPositionX + " " + (currentTableStartPosY + maxHeightV - 50) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
 
-            var multilinesHit = (double) 0;
+            double multilinesHit = 0;
             for (var i = 0; i < infoTipsList.Count; ++i)
             {
                 // Rows step by 56 from the box top, with a 5 padding below the baseline.
@@ -297,10 +297,9 @@ namespace fennotia
                 if (contentSplitedStrs.Count > 1)
                 {
                     // 除首行外的文字换行
-                    svgData += string.Format(
+                    svgData +=
                         $"<g transform=\"translate({tableStartPositionX + labelMaxLen} {currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + multilinesHit + 6.0})\">\n"
-                        + "<text fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\">\n"
-                    );
+                        + "<text fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\">\n";
                     for (var j = 0; j < contentSplitedStrs.Count; j++)
                     {
                         svgData += $"<tspan x=\"0\" y=\"{j * (CELL_HEIGHT * 1.4)}\">{_EscapeText(contentSplitedStrs[j])}</tspan>\n";
@@ -409,7 +408,7 @@ namespace fennotia
             svgData += _DrawIprTitle(MarginLeft, 60);
 
             var legendWidth = 1260;
-            svgData += _DrawIprLegendIconsForCandid(legendWidth, 5, 2000 - legendWidth, _supportSpaceFeature ? 150 : 85, 4f, 20f, 20f);
+            svgData += _DrawIprLegendIcons(legendWidth, 5, 2000 - legendWidth, _supportSpaceFeature ? 150 : 85, 4f, 20f, 20f);
             return svgData;
         }
 
@@ -419,7 +418,7 @@ namespace fennotia
             return "<text x=\"" + x + "\" y=\"" + y + "\" font-size=\"64\" font-family=\"Inter\" font-weight=\"bold\"> \n" + titleStr + "\n </text> \n";
         }
 
-        private string _DrawIprLegendIconsForCandid(float x, float y, float width, float height, float lineThickness = 4, float dashWidth = 20, float spaceWidth = 20)
+        private string _DrawIprLegendIcons(float x, float y, float width, float height, float lineThickness = 4, float dashWidth = 20, float spaceWidth = 20)
         {
             var svgData = "";
             svgData += "<rect width=\"" + width + "\" height=\"" + height + "\" x=\"" + x + "\" y=\"" + y + "\" rx=\"15\" ry=\"15\" fill=\"none\" stroke=\"rgb(229, 231, 235)\" stroke-width=\"" + lineThickness + "\" stroke-dasharray=\""+dashWidth+","+spaceWidth+"\"/> \n";
@@ -529,7 +528,6 @@ namespace fennotia
             // One decimal with invariant culture, so -0.34 prints "0.3" whatever the machine
             // locale.
             var formatterIPRValue = System.Math.Abs(iprInfo.FinalIPRValue).ToString("f1", System.Globalization.CultureInfo.InvariantCulture);
-            svgData = "";
             // Values between 0.0001 and 0.2 in size pass the caller's filter but draw nothing.
             // Negative values draw only when SupportSpaceFeature is on.
             if (iprInfo.FinalIPRValue > 0.2 || (_supportSpaceFeature && iprInfo.FinalIPRValue < -0.2))
@@ -543,7 +541,7 @@ namespace fennotia
                 {
                     iprVerticalOffset = 120;
                 }
-                svgData += "<text x=\"" + (pointX + iprHorizontalDelta) + "\" y=\"" + (pointY + turnPointHeight + iprVerticalOffset - (isUpper ? 30 : 60)) + "\" fill=\"" + colorStr + "\" font-size=\"22\" font-family=\"Inter\" font-weight=\"bold\">" + String.Format($"# {iprInfo.StageIprPlanned}") + "</text>\n";
+                svgData += "<text x=\"" + (pointX + iprHorizontalDelta) + "\" y=\"" + (pointY + turnPointHeight + iprVerticalOffset - (isUpper ? 30 : 60)) + "\" fill=\"" + colorStr + "\" font-size=\"22\" font-family=\"Inter\" font-weight=\"bold\">" + $"# {iprInfo.StageIprPlanned}" + "</text>\n";
             }
             return svgData;
         }
@@ -556,7 +554,7 @@ namespace fennotia
             var resultSvg = "";
             var offset = 0;
 
-            var infoSvgData = string.Format($"<svg width=\"2100\" height=\"220\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\"> \n");
+            var infoSvgData = $"<svg width=\"2100\" height=\"220\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
             var titleStr = _supportSpaceFeature ? "IPR and Spaces Report" : "IPR Report";
             infoSvgData += _DrawFeatureTitle(MarginLeft, 60, titleStr);
             // The legend box runs from 720 to 720 + 1280 = 2000, which ends at PageWidth -
@@ -568,7 +566,7 @@ namespace fennotia
 
             // The chart band starts right below the 220 header band. Its points were already moved
             // up by PreProcessingOffset, so this nested y only places the band.
-            var imgSvgString = string.Format($"<svg width=\"2100\" height=\"850\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\">\n");
+            var imgSvgString = $"<svg width=\"2100\" height=\"850\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
             imgSvgString += _DrawFeatureView() + "</svg>\n";
             offset += 850;
             resultSvg += imgSvgString;
@@ -1070,7 +1068,7 @@ namespace fennotia
         private string _DrawOutsideSlits(float x, float y)
         {
             y -= 28;
-            return string.Format($"<g transform=\"translate({x},{y}) scale(3,3)\" fill=\"none\">") +
+            return $"<g transform=\"translate({x},{y}) scale(3,3)\" fill=\"none\">" +
                 "<path d=\"M2.5 8V4C2.5 3.44772 2.94772 3 3.5 3V3V3C4.05228 3 4.5 3.44772 4.5 4V7C4.5 7.55228 4.94772 8 5.5 8V8V8C6.05228 8 6.5 7.55228 6.5 7V4C6.5 3.44772 6.94772 3 7.5 3V3V3C8.05228 3 8.5 3.44772 8.5 4V8\" stroke=\"#4F60F8\" stroke-width=\"0.6\" stroke-linecap=\"round\"/>\n" +
                 "<circle cx=\"3.5\" cy=\"2.76777\" r=\"1.33333\" fill=\"#D2DD2D\" />\n" +
                 "<circle cx=\"7.5\" cy=\"2.76777\" r=\"1.33333\" fill=\"#D2DD2D\" />\n" +
@@ -1081,7 +1079,7 @@ namespace fennotia
         private string _DrawInsideSlits(float x, float y, float lineLength = 15, float lineThickness = 2.5f, float lineDashWidth = 4, float spaceDashWidth = 4)
         {
             y -= 28;
-            return string.Format($"<g transform=\"translate({x},{y}) scale(3,3)\" fill=\"none\">") +
+            return $"<g transform=\"translate({x},{y}) scale(3,3)\" fill=\"none\">" +
                 "<path d=\"M2.5 8V4.23651C2.5 3.91657 2.65308 3.61596 2.91182 3.42778V3.42778C3.26247 3.17275 3.73753 3.17275 4.08818 3.42778V3.42778C4.34692 3.61596 4.5 3.91657 4.5 4.23651V6.88197C4.5 7.26074 4.714 7.607 5.05279 7.77639V7.77639C5.33431 7.91716 5.66569 7.91716 5.94721 7.77639V7.77639C6.286 7.607 6.5 7.26074 6.5 6.88197V4.23651C6.5 3.91657 6.65308 3.61596 6.91182 3.42778V3.42778C7.26247 3.17275 7.73753 3.17275 8.08818 3.42778V3.42778C8.34692 3.61596 8.5 3.91657 8.5 4.23651V8\" stroke=\"#4F60F8\" stroke-width=\"0.6\" stroke-linecap=\"round\" stroke-dasharray=\"0.9 0.9\"/>\n" +
                 "</g>";
         }
@@ -1302,13 +1300,13 @@ namespace fennotia
             // measured width here.
             svgResult += "<text x=\"" + x + "\" y=\"" + y + "\" fill=\"rgb(0, 118, 255)\" font-size=\"34\" font-family=\"Inter\" font-weight=\"bold\">" + _EscapeText(_reportData.PatientReportInfoData.PatientName) + "</text>\n";
 
-            int charCnt, spaceCnt, otherCnt;
-            CountLettersAndSpace(_reportData.PatientReportInfoData.PatientName, out charCnt, out spaceCnt, out otherCnt);
+            int upperCnt, lowerCnt, otherCnt;
+            CountLettersAndSpace(_reportData.PatientReportInfoData.PatientName, out upperCnt, out lowerCnt, out otherCnt);
 
             // CountLettersAndSpace returns upper-case, lower-case and other counts in that order.
             // Here they are weighted 25, 21 and 18 to estimate the name's width at font size 34.
             // For example, "Ab Cd" gives 2*25 + 2*21 + 1*18 = 110 after x.
-            svgResult += "<text x=\"" + (x + charCnt * 25 + spaceCnt * 21 + otherCnt * 18) + "\" y=\"" + y + "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\">" + _EscapeText(Convert.ToString(_reportData.PatientReportInfoData.PatientId)) + "</text>\n";
+            svgResult += "<text x=\"" + (x + upperCnt * 25 + lowerCnt * 21 + otherCnt * 18) + "\" y=\"" + y + "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\">" + _EscapeText(Convert.ToString(_reportData.PatientReportInfoData.PatientId)) + "</text>\n";
 
             return svgResult;
         }
@@ -1592,7 +1590,7 @@ namespace fennotia
         /// </summary>
         private string DrawTriangleIcon(float x, float y, int width, int height)
         {
-            return string.Format($"<svg x=\"{x}\" y=\"{y}\" width=\"{width}\" height=\"{height}\" viewBox=\"0 0 7 5\" fill=\"rgb(202, 188, 247)\" xmlns=\"http://www.w3.org/2000/svg\">") +
+            return $"<svg x=\"{x}\" y=\"{y}\" width=\"{width}\" height=\"{height}\" viewBox=\"0 0 7 5\" fill=\"rgb(202, 188, 247)\" xmlns=\"http://www.w3.org/2000/svg\">" +
                 "<path d=\"M2.65823 0.562078C3.05173 -0.0513235 3.94813 -0.0513244 4.34163 0.562076L6.04031 3.21005C6.46726 3.87561 5.98934 4.75 5.19861 4.75H1.80126C1.01052 4.75 0.532602 3.87561 0.959558 3.21005L2.65823 0.562078Z\" fill=\"rgb(202, 188, 247)\"/></svg>";
         }
 
@@ -1601,7 +1599,7 @@ namespace fennotia
         /// </summary>
         private string _DrawMissIcon(float x, float y, int width, int height)
         {
-            return string.Format($"<svg x=\"{x}\" y=\"{y}\" width=\"{width}\" height=\"{height}\" viewBox=\"0 0 7 6\" fill=\"none\" xmlns=\"http://www.w3.org/2000/svg\">\n") +
+            return $"<svg x=\"{x}\" y=\"{y}\" width=\"{width}\" height=\"{height}\" viewBox=\"0 0 7 6\" fill=\"none\" xmlns=\"http://www.w3.org/2000/svg\">\n" +
                     "<g clip-path=\"url(#clip0_792_5624)\">\n" +
                     "<line x1=\"1.06265\" y1=\"-0.218395\" x2=\"6.30412\" y2=\"7.09782\" stroke=\"#EA3323\" stroke-width=\"0.9\"/>\n" +
                     "<line x1=\"6.16156\" y1=\"-0.746692\" x2=\"0.331183\" y2=\"7.1875\" stroke=\"#EA3323\" stroke-width=\"0.9\"/>\n" +
@@ -1616,7 +1614,7 @@ namespace fennotia
 
         private string DrawRectangleIcon(float x, float y, int width, int height)
         {
-            return string.Format($"<rect x=\"{x}\" y=\"{y}\" width=\"{width}\" height=\"{height}\" fill=\"rgb(0, 118, 255)\" stroke=\"rgb(0, 118, 255)\" strokeWidth=\"1\" rx=\"2\" ry=\"2\" />");
+            return $"<rect x=\"{x}\" y=\"{y}\" width=\"{width}\" height=\"{height}\" fill=\"rgb(0, 118, 255)\" stroke=\"rgb(0, 118, 255)\" strokeWidth=\"1\" rx=\"2\" ry=\"2\" />";
         }
 
         /// <summary>
@@ -1728,7 +1726,6 @@ namespace fennotia
                     // order. Its gap point lies between the pair. No cookbook entry is made, so
                     // the P icon is drawn here and not by _DrawPontic.
                     int gapIndex = tooth1Index > tooth2Index ? SVGData.GetUpperToothNumberList(isReverse)[tooth1Index] : SVGData.GetUpperToothNumberList(isReverse)[tooth2Index];
-                    System.Numerics.Vector2 offSetVid = new System.Numerics.Vector2(5, 15);
                     var centerPoint = SVGData.ToothGapLinePoints[gapIndex];
                     if (isReverse == true)
                     {
@@ -1773,7 +1770,6 @@ namespace fennotia
                 else
                 {
                     int gapIndex = tooth1Index > tooth2Index ? SVGData.GetLowerToothNumberList(isReverse)[tooth1Index] : SVGData.GetLowerToothNumberList(isReverse)[tooth2Index];
-                    System.Numerics.Vector2 offSetVid = new System.Numerics.Vector2(5, 10);
                     var centerPoint = SVGData.ToothGapLinePoints[gapIndex];
                     if (isReverse == true)
                     {
@@ -1804,15 +1800,9 @@ namespace fennotia
             }
             else
             {
-                target.Y -= 0;
                 offset = -8;
             }
-            int charCnt = 0;
-            int spaceCnt = 0;
-            int otherCnt = 0;
-            CountLettersAndSpace(stageString, out charCnt, out spaceCnt, out otherCnt);
-            int horOffset = 0;
-            svgData += "<text x=\"" + (target.X - horOffset / 2) + "\" y=\"" + (target.Y + offset) + "\" fill=\"grey\" font-size=\"20\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"middle\">";
+            svgData += "<text x=\"" + target.X + "\" y=\"" + (target.Y + offset) + "\" fill=\"grey\" font-size=\"20\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"middle\">";
             svgData += stageString;
             svgData += "</text>\n";
             return svgData;
