@@ -396,11 +396,11 @@ namespace fennotia
 
             // Cap on the table width in the same units. Values beyond it wrap instead of widening
             // the table.
-            const int maxMagicTextLength = 900;
+            const int maxTableWidth = 900;
 
             // Vertical 垂直
             var totalRows = tableConfigValue.Count;
-            var maintainHeight = LowerLinePos;
+            var lowerLineY = LowerLinePos;
 
 
             // Widths are in the estimate units of _GetCharLength. Every label is at most "Dental
@@ -411,19 +411,19 @@ namespace fennotia
             var maximumLengthOfValue = _GetLongestLength(tableConfigValue);
             var nameValueLength = maximumLengthOfName + maximumLengthOfValue;
 
-            var dynOffset = 40;
-            var actualWidth = Math.Min(nameValueLength + dynOffset, maxMagicTextLength);
+            var tablePadding = 40;
+            var actualWidth = Math.Min(nameValueLength + tablePadding, maxTableWidth);
 
-            var totalRowsWithTextCutInHalf = 0;
+            var totalLines = 0;
 
             // These indices follow the add order above, where the two stage strings come after the
             // optional version entry. Only these two values are measured for wrapping. Every other
             // row counts as one line.
-            var valueStrWithCheck1 = tableConfigValue[_showVersion ? 1 : 0];
-            var valueStrWithCheck2 = tableConfigValue[_showVersion ? 2 : 1];
+            var upperStagesStr = tableConfigValue[_showVersion ? 1 : 0];
+            var lowerStagesStr = tableConfigValue[_showVersion ? 2 : 1];
 
-            var len1 = _GetLength(valueStrWithCheck1);
-            var len2 = _GetLength(valueStrWithCheck2);
+            var len1 = _GetLength(upperStagesStr);
+            var len2 = _GetLength(lowerStagesStr);
 
             var textMaxWidth = 0f;
 
@@ -431,25 +431,25 @@ namespace fennotia
 
             // Each stage value takes ceil(width / textMaxWidth) lines. Example: a 700-unit stage
             // string against 900 − 284 = 616 takes 2 lines.
-            totalRowsWithTextCutInHalf += totalRows - 2 + (int)Math.Ceiling(len1 / textMaxWidth)
+            totalLines += totalRows - 2 + (int)Math.Ceiling(len1 / textMaxWidth)
                                         + (int)Math.Ceiling(len2 / textMaxWidth);
 
             // 根据行数计算高度
-            var actualMaxHeight = Math.Max(singleRowHeight * 1.5f * (totalRowsWithTextCutInHalf + 0.5f),
+            var actualMaxHeight = Math.Max(singleRowHeight * 1.5f * (totalLines + 0.5f),
                 singleRowHeight * 1.5f * (totalRows + 0.5f));
 
             // Nonzero only when the name plus the longest value overflow the cap. Example: 3 rows
             // with one value wrapped into 2 lines gives max(60 × 4.5, 60 × 3.5) = 270 for the
             // height. That moves the layout down by 270 − 40 × 3 = 150.
-            var heathChanging = nameValueLength + dynOffset > maxMagicTextLength
+            var extraHeight = nameValueLength + tablePadding > maxTableWidth
                 ? actualMaxHeight - singleRowHeight * totalRows
                 : 0;
-            var magicNumberDim = 5;
+            var borderPadding = 5;
             var actualTableStartAtX = PageWidth - MarginLeft - actualWidth;
-            maintainHeight += heathChanging;
-            // The table's bottom edge always lands 20 below maintainHeight. Example: 450 − 210 +
+            lowerLineY += extraHeight;
+            // The table's bottom edge always lands 20 below lowerLineY. Example: 450 − 210 +
             // 20 = 260 for the top, and 260 + 210 = 470 for the bottom.
-            var actualTableStartAtY = maintainHeight - actualMaxHeight + singleRowHeight / 2;
+            var actualTableStartAtY = lowerLineY - actualMaxHeight + singleRowHeight / 2;
 
             // 绘制辅助线框
             if (showCyvanexLogo)
@@ -463,7 +463,7 @@ namespace fennotia
 
             // The header band is 600 high plus the overflow growth, and the bands below start from
             // here.
-            CultivatedHeight += 600 + heathChanging;
+            CultivatedHeight += 600 + extraHeight;
             // 绘制辅助线框x
             str += "<path d=\"M " + (actualTableStartAtX + 0).ToString() + " " + (actualTableStartAtY + 30).ToString()
                 + " v -20 a 20, 20 0, 0, 1, 10, -10 h 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
@@ -495,7 +495,7 @@ namespace fennotia
                 // Rows are 56 apart (40 × 1.4), and yDiff adds the lines used by wrapped values
                 // above. Example: the first baseline is 260 + 56 + 5 = 321.
                 str += "<text x=\"" + (actualTableStartAtX + 50).ToString() + "\" y=\"" +
-                       (actualTableStartAtY + singleRowHeight * 1.4 * (i + 1) + magicNumberDim + yDiff).ToString() +
+                       (actualTableStartAtY + singleRowHeight * 1.4 * (i + 1) + borderPadding + yDiff).ToString() +
                        "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">" +
                        tableConfigName[i] +
                        ":</text> \n";
@@ -508,7 +508,7 @@ namespace fennotia
                 if (ret.Count <= 1)
                 {
                     str += "<text x=\"" + (actualTableStartAtX + maximumLengthOfName).ToString() + "\" y=\"" +
-                           (actualTableStartAtY + singleRowHeight * 1.4 * (i + 1) + magicNumberDim + yDiff)
+                           (actualTableStartAtY + singleRowHeight * 1.4 * (i + 1) + borderPadding + yDiff)
                            .ToString() +
                            "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\"> " +
                            SecurityElement.Escape(tableConfigValue[i]) + "</text> \n";
@@ -530,24 +530,24 @@ namespace fennotia
                 yDiff += (ret.Count - 1) * singleRowHeight * 1.4;
             }
 
-            str += _DrawPatientNameAndId(MarginLeft, maintainHeight - 90);
+            str += _DrawPatientNameAndId(MarginLeft, lowerLineY - 90);
 
             if (_showUserName)
             {
-                str += DrawUserIcon(MarginLeft, maintainHeight - 60);
+                str += DrawUserIcon(MarginLeft, lowerLineY - 60);
             }
 
             if (_showUserAccount && !string.IsNullOrEmpty(_reportData.PatientReportInfoData.UserAccount))
             {
-                // When the user name is shown, the mail line goes one row lower at maintainHeight.
+                // When the user name is shown, the mail line goes one row lower at lowerLineY.
                 // Otherwise it takes the user row at −60. It is drawn only for a non-empty
                 // account.
-                str += DrawMailIcon(MarginLeft, maintainHeight - (_showUserName ? 0 : 60));
+                str += DrawMailIcon(MarginLeft, lowerLineY - (_showUserName ? 0 : 60));
             }
 
-            // The separator is 100 below maintainHeight and spans 1900, from MarginLeft to
+            // The separator is 100 below lowerLineY and spans 1900, from MarginLeft to
             // PageWidth − MarginLeft.
-            str += DrawSeparateLine(MarginLeft, maintainHeight + 100, PageWidth - 2 * MarginLeft, 3, true, 6, 6);
+            str += DrawSeparateLine(MarginLeft, lowerLineY + 100, PageWidth - 2 * MarginLeft, 3, true, 6, 6);
 
             return str;
         }
@@ -589,8 +589,7 @@ namespace fennotia
         {
             // 大写字符的长度为28，小写长度为18，其他为12
             float originalLen = 0;
-            var charArray = str;
-            foreach (var c in charArray)
+            foreach (var c in str)
             {
                 originalLen += _GetCharLength(c);
             }
@@ -721,9 +720,8 @@ namespace fennotia
                             SVGData.GetUpperToothNumberList(true)[SVGData.GetUpperToothNumberList(true).IndexOf(tooth1) + 1]];
                 }
 
-                var position = point;
                 // Upper leaders rise (−120, then −160) and lower ones drop (120, 160).
-                str += DrawIprPolyLineForCandid(new Vector2(position.X, position.Y), -120, -160, tooth1, iprDatum, isReverse);
+                str += DrawIprPolyLineForCandid(point, -120, -160, tooth1, iprDatum, isReverse);
             }
 
             // ## 绘制Lower Li·ne
@@ -744,8 +742,7 @@ namespace fennotia
                             SVGData.GetLowerToothNumberList(true)[SVGData.GetLowerToothNumberList(true).IndexOf(tooth1) + 1]];
                 }
 
-                var position = point;
-                str += DrawIprPolyLineForCandid(new Vector2(position.X, position.Y), 120, 160, tooth1, iprDatum, isReverse, false);
+                str += DrawIprPolyLineForCandid(point, 120, 160, tooth1, iprDatum, isReverse, false);
             }
 
             return str;
@@ -804,11 +801,10 @@ namespace fennotia
             // Draw line
             var polyLineColor = iprInfo.FinalIPRValue > 0.0001 ? "red" : "rgb(0, 118, 255)";
 
-            var formater = CultureInfo.InvariantCulture;
             // Only the magnitude is printed, and the colour carries the sign: positive values are
             // IPR in red, negative values are space in blue. InvariantCulture keeps "." as the
             // decimal mark. Example: −0.34 prints "0.3".
-            var textValue = Math.Abs(iprInfo.FinalIPRValue).ToString("f1", formater) ;
+            var textValue = Math.Abs(iprInfo.FinalIPRValue).ToString("f1", CultureInfo.InvariantCulture);
             var str = "";
             // Magnitudes between 0.0001 and 0.1 pass the filter in the caller but draw nothing
             // here. Spaces are drawn only when SupportSpaceFeature is on.
@@ -927,10 +923,9 @@ namespace fennotia
 
         private string _DrawFeatureTitleForCandid(float x, float y, string text)
         {
-            var title = text;
             return "<text x=\"" + x.ToString() + "\" y=\"" + y.ToString() +
                    "\" font-size=\"64\" font-family=\"Inter\" font-weight=\"bold\"> \n"
-                   + title + "\n </text> \n";
+                   + text + "\n </text> \n";
         }
 
         private string _DrawFeatureLegendIcons(float x, float y, float width, float height, float lineThickness = 4,
@@ -1572,29 +1567,29 @@ namespace fennotia
         public void PreProcessingPositionInfo(float offset)
         {
             // 移动所有牙齿背景数据的Y坐标
-            foreach (var Back in SVGData.ToothSVGBackgroundPathWayPoints)
+            foreach (var background in SVGData.ToothSVGBackgroundPathWayPoints)
             {
-                for (var i = 1; i < Back.Count; i += 2)
+                for (var i = 1; i < background.Count; i += 2)
                 {
-                    Back[i] -= offset;
+                    background[i] -= offset;
                 }
             }
 
             // 移动所有牙齿外侧数据的Y坐标
-            foreach (var Image in SVGData.ToothSVGForeImagePathWayPoints)
+            foreach (var foreImage in SVGData.ToothSVGForeImagePathWayPoints)
             {
-                for (var i = 1; i < Image.Count; i += 2)
+                for (var i = 1; i < foreImage.Count; i += 2)
                 {
-                    Image[i] -= offset;
+                    foreImage[i] -= offset;
                 }
             }
 
             // 移动所有牙齿内侧数据的Y坐标
-            foreach (var Detail in SVGData.ToothDetailPathWayPoints)
+            foreach (var detail in SVGData.ToothDetailPathWayPoints)
             {
-                for (var i = 1; i < Detail.Count; i += 2)
+                for (var i = 1; i < detail.Count; i += 2)
                 {
-                    Detail[i] -= offset;
+                    detail[i] -= offset;
                 }
             }
 
@@ -1702,8 +1697,7 @@ namespace fennotia
             capitalizedCount = 0;
             lowercaseCount = 0;
             others = 0;
-            var charArray = input;
-            foreach (var c in charArray)
+            foreach (var c in input)
             {
                 if (char.IsUpper(c)) // 如果是大写字母
                 {
@@ -1758,8 +1752,8 @@ namespace fennotia
                 var rotatedPoints2 = new List<Vector2>();
                 for (var j = 0; j < 4; j++)
                 {
-                    rotatedPoints1.Add(RotatePosition(point1List[j], pivot, (float)(72 * rIndex[i])));
-                    rotatedPoints2.Add(RotatePosition(point2List[j], pivot, (float)(72 * rIndex[i])));
+                    rotatedPoints1.Add(RotatePosition(point1List[j], pivot, 72 * rIndex[i]));
+                    rotatedPoints2.Add(RotatePosition(point2List[j], pivot, 72 * rIndex[i]));
                 }
 
                 str = str + "<path d=\"M " + rotatedPoints1[0].X.ToString() + " " + rotatedPoints1[0].Y.ToString() + " Q "
@@ -1827,12 +1821,12 @@ namespace fennotia
                   "\" fill=\"rgb(0, 118, 255)\" font-size=\"34\" font-family=\"Inter\" font-weight=\"bold\">" +
                   SecurityElement.Escape(_reportData.PatientReportInfoData.PatientName) + "</text>\n";
             CountLettersAndSpace(_reportData.PatientReportInfoData.PatientName, out var pCapital, out var pLower,
-                out var pSpace);
+                out var pOther);
 
             // Per-character estimates of 25, 21 and 18 for size 34. Example: "Ann Lee" gives 2×25
             // + 4×21 + 1×18 = 152, so the id starts at x + 152. PatientName must not be null,
             // because the counting loop iterates it.
-            str = str + "<text x=\"" + (x + pCapital * 25 + pLower * 21 + pSpace * 18).ToString() + "\" y=\"" + y.ToString() +
+            str = str + "<text x=\"" + (x + pCapital * 25 + pLower * 21 + pOther * 18).ToString() + "\" y=\"" + y.ToString() +
                   "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\">" +
                   SecurityElement.Escape(_reportData.PatientReportInfoData.PatientId) + "</text>\n";
             return str;
@@ -1913,12 +1907,12 @@ namespace fennotia
 
         private string DrawToothImage(bool isReverse = false)
         {
-            var detailToIndexList = SVGData.ToothPointOutlineToToothIndex;
-            var insideToIndexList = SVGData.ToothPointInlineToToothIndex;
+            var outlineToIndexList = SVGData.ToothPointOutlineToToothIndex;
+            var inlineToIndexList = SVGData.ToothPointInlineToToothIndex;
             if (isReverse)
             {
-                detailToIndexList = SVGData.ToothPointOutlineToToothIndexReverse;
-                insideToIndexList = SVGData.ToothPointInlineToToothIndexReverse;
+                outlineToIndexList = SVGData.ToothPointOutlineToToothIndexReverse;
+                inlineToIndexList = SVGData.ToothPointInlineToToothIndexReverse;
             }
 
             // Three passes in a fixed paint order: grey outlines, then white detail paths, then
@@ -1936,7 +1930,7 @@ namespace fennotia
                 var currentPathColor = "rgb(156, 163, 175)";
 
                 // # 2、从数据中读取到当前的牙齿编号
-                var toothNumber = detailToIndexList[SVGData.ToothSVGBackgroundPathWayPoints.IndexOf(toothOutlinePath)];
+                var toothNumber = outlineToIndexList[SVGData.ToothSVGBackgroundPathWayPoints.IndexOf(toothOutlinePath)];
 
                 // 检查是否有拔牙情况，如果有需要填充成浅色
                 if (toothNumber < 30)
@@ -1997,7 +1991,7 @@ namespace fennotia
             {
                 var currentPathColor = "white";
                 // # 2、从数据中读取到当前的牙齿编号
-                var toothNumber = insideToIndexList[SVGData.ToothSVGForeImagePathWayPoints.IndexOf(toothOutlineFrontPath)];
+                var toothNumber = inlineToIndexList[SVGData.ToothSVGForeImagePathWayPoints.IndexOf(toothOutlineFrontPath)];
                 // 检查是否有拔牙情况，如果有需要填充成浅色
                 if (toothNumber < 30)
                 {
@@ -2033,22 +2027,22 @@ namespace fennotia
         {
             var str = "";
 
-            var currentSVGData = SVGData.ToothImageCenterPoints;
+            var centerPoints = SVGData.ToothImageCenterPoints;
 
             if (isReverse)
             {
-                currentSVGData = SVGData.ToothImageCenterPointsReverse;
+                centerPoints = SVGData.ToothImageCenterPointsReverse;
             }
 
-            foreach (var kvp in currentSVGData)
+            foreach (var kvp in centerPoints)
             {
-                float offsetX = kvp.Value.X;
-                float offsetY = kvp.Value.Y;
+                float centerX = kvp.Value.X;
+                float centerY = kvp.Value.Y;
 
                 // Labels sit above upper teeth (Y − 80) and below lower teeth (Y + 90), 20 left of
                 // the centre.
                 var offsetWithUpperLower = kvp.Key < 30 ? -80 : 90;
-                str += "<text x=\"" + (offsetX - 20).ToString() + "\" y=\"" + (offsetY + offsetWithUpperLower).ToString() +
+                str += "<text x=\"" + (centerX - 20).ToString() + "\" y=\"" + (centerY + offsetWithUpperLower).ToString() +
                        "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\">";
                 str += ISOtoUserNotation(kvp.Key);
                 str += "</text>\n";
@@ -2310,23 +2304,23 @@ namespace fennotia
                 if (Math.Abs(index1 - index2) == 2 || Math.Abs(index1 - index2) == 0)
                 {
                     // 减去后差值为2，就指向中间部分
-                    var midTeethNumber = (index1 + index2) / 2;
-                    var midTeethIndex = SVGData.GetUpperToothNumberList(isReverse)[midTeethNumber];
+                    var midIndex = (index1 + index2) / 2;
+                    var midToothISO = SVGData.GetUpperToothNumberList(isReverse)[midIndex];
 
 
-                    var toothCenter = SVGData.ToothImageCenterPoints[midTeethIndex];
+                    var toothCenter = SVGData.ToothImageCenterPoints[midToothISO];
                     if (isReverse)
                     {
-                        toothCenter = SVGData.ToothImageCenterPointsReverse[midTeethIndex];
+                        toothCenter = SVGData.ToothImageCenterPointsReverse[midToothISO];
                     }
 
                     // When the middle tooth also carries an attachment or a bite stop, or is missing,
                     // _DrawPontic draws the smaller P icon at X − 15 − 5. The leader is moved by the same −20
                     // (−15 − distance/2) so that it still ends on the icon. Change both offsets
                     // together.
-                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midTeethIndex] > 0
-                        || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midTeethIndex]
-                        || (isReverse ? SVGData.MissingToothCookbookReverse[midTeethIndex] : SVGData.MissingToothCookbook[midTeethIndex]))
+                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midToothISO] > 0
+                        || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midToothISO]
+                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
                     {
                         toothCenter += new Vector2(-15 - distance / 2, 0);
                     }
@@ -2342,22 +2336,22 @@ namespace fennotia
                     // own icon.
                     if (isReverse)
                     {
-                        SVGData.PonticCookbookReverse[midTeethIndex] = true;
+                        SVGData.PonticCookbookReverse[midToothISO] = true;
                     }
                     else
                     {
-                        SVGData.PonticCookbook[midTeethIndex] = true;
+                        SVGData.PonticCookbook[midToothISO] = true;
                     }
                 }
                 else
                 {
                     // 大于3，就应该指向两个牙的中间
-                    var leftOrRight = (index1 > index2 ? SVGData.GetUpperToothNumberList(isReverse)[index1] :
+                    var gapTooth = (index1 > index2 ? SVGData.GetUpperToothNumberList(isReverse)[index1] :
                         SVGData.GetUpperToothNumberList(isReverse)[index2]);
-                    var toothCenter = SVGData.ToothGapLinePoints[leftOrRight];
+                    var toothCenter = SVGData.ToothGapLinePoints[gapTooth];
                     if (isReverse)
                     {
-                        toothCenter = SVGData.ToothGapLinePointsReverse[leftOrRight];
+                        toothCenter = SVGData.ToothGapLinePointsReverse[gapTooth];
                     }
 
                     str += DrawPonticPolyLine(toothCenter,
@@ -2379,17 +2373,17 @@ namespace fennotia
                 if (Math.Abs(index1 - index2) == 2)
                 {
                     // 减去后差值为2，就指向中间部分
-                    var midTeethNumber = (index1 + index2) / 2;
-                    var midTeethIndex = SVGData.GetLowerToothNumberList(isReverse)[midTeethNumber];
-                    var toothCenter = SVGData.ToothImageCenterPoints[midTeethIndex];
+                    var midIndex = (index1 + index2) / 2;
+                    var midToothISO = SVGData.GetLowerToothNumberList(isReverse)[midIndex];
+                    var toothCenter = SVGData.ToothImageCenterPoints[midToothISO];
                     if (isReverse)
                     {
-                        toothCenter = SVGData.ToothImageCenterPointsReverse[midTeethIndex];
+                        toothCenter = SVGData.ToothImageCenterPointsReverse[midToothISO];
                     }
 
-                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midTeethIndex] > 0
-                        || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midTeethIndex]
-                        || (isReverse ? SVGData.MissingToothCookbookReverse[midTeethIndex] : SVGData.MissingToothCookbook[midTeethIndex]))
+                    if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midToothISO] > 0
+                        || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midToothISO]
+                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
                     {
                         toothCenter += new Vector2(-15 - distance / 2, -5);
                     }
@@ -2401,23 +2395,23 @@ namespace fennotia
 
                     if (isReverse)
                     {
-                        SVGData.PonticCookbookReverse[midTeethIndex] = true;
+                        SVGData.PonticCookbookReverse[midToothISO] = true;
                     }
                     else
                     {
-                        SVGData.PonticCookbook[midTeethIndex] = true;
+                        SVGData.PonticCookbook[midToothISO] = true;
                     }
                 }
                 else
                 {
-                    var leftOrRight = (index1 > index2 ? SVGData.GetLowerToothNumberList(isReverse)[index1] :
+                    var gapTooth = (index1 > index2 ? SVGData.GetLowerToothNumberList(isReverse)[index1] :
                         SVGData.GetLowerToothNumberList(isReverse)[index2]);
 
                     // 大于3，就应该指向两个牙的中间
-                    var toothCenter = SVGData.ToothGapLinePoints[leftOrRight];
+                    var toothCenter = SVGData.ToothGapLinePoints[gapTooth];
                     if (isReverse)
                     {
-                        toothCenter = SVGData.ToothGapLinePointsReverse[leftOrRight];
+                        toothCenter = SVGData.ToothGapLinePointsReverse[gapTooth];
                     }
 
                     str += DrawPonticPolyLine(toothCenter,
@@ -2449,7 +2443,7 @@ namespace fennotia
 
 
             // # 绘制辅助文本
-            String tempString = "#" + stageInfo.X.ToString() + "-#" + stageInfo.Y.ToString();
+            String stageString = "#" + stageInfo.X.ToString() + "-#" + stageInfo.Y.ToString();
 
             var offset = 0;
 
@@ -2462,19 +2456,13 @@ namespace fennotia
             }
             else
             {
-                target.Y -= 0;
                 offset = -8;
             }
 
-            CountLettersAndSpace(tempString, out var capitalizedCount, out var lowercaseCount, out var others);
-
-            var totalLen = 0;
-
-            // text-anchor middle centres the label on the line, so with totalLen at 0, x stays on
-            // the line.
-            str = str + "<text x=\"" + (target.X - totalLen / 2).ToString() + "\" y=\"" + (target.Y + offset).ToString() +
+            // text-anchor middle centres the label on the line.
+            str = str + "<text x=\"" + target.X.ToString() + "\" y=\"" + (target.Y + offset).ToString() +
                   "\" fill=\"grey\" font-size=\"20\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"middle\">";
-            str += tempString;
+            str += stageString;
             str += "</text>\n";
             return str;
         }
@@ -2612,15 +2600,15 @@ namespace fennotia
                 }
 
                 // 预计算，下一个大小
-                int requiredWidth = 490;
+                int requiredHeight = 490;
                 if (i < curDataList.Count - 1 && curDataList[i + 1].UpperData != null && curDataList[i + 1].LowerData != null)
                 {
-                    requiredWidth = 910;
+                    requiredHeight = 910;
                 }
 
                 // 如果剩余空间不足以遍历下一个数据的宽度
                 // 或者遍历到了最后一个数据
-                if (curY + requiredWidth > movementTableMaxHeight || i == curDataList.Count - 1)
+                if (curY + requiredHeight > movementTableMaxHeight || i == curDataList.Count - 1)
                 {
                     // 遍历到最后一个元素
                     if (i == curDataList.Count - 1)
@@ -2803,7 +2791,7 @@ namespace fennotia
         }
 
         // 绘制一个完整的表格内容
-        private string DrawTableElements(List<ToothMovementReportData> reportData, float x, float y, bool isGaol, string label,
+        private string DrawTableElements(List<ToothMovementReportData> reportData, float x, float y, bool isGoal, string label,
             bool isSecondTable = false, bool isDualTable = false)
         {
             // Rows are the tooth header, five TableLabelList rows, and a Rotation row written with
@@ -2830,7 +2818,7 @@ namespace fennotia
                     "<text x=\"" + (x + 5).ToString() + "\" y=\"" + (y + CornerRadius + 2 * TableCellHeight / 3).ToString() +
                     "\" fill=\"rgb(153, 153, 153)\" font-size=\"28\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
                 table += label;
-                if (isGaol)
+                if (isGoal)
                 {
                     table += "<tspan style=\"fill: red;\">*</tspan>";
                 }
@@ -2896,7 +2884,7 @@ namespace fennotia
                     "<text x=\"" + (x + 5).ToString() + "\" y=\"" + (y + CornerRadius + 2 * TableCellHeight / 3).ToString() +
                     "\" fill=\"rgb(153, 153, 153)\" font-size=\"28\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
                 table += label;
-                if (isGaol)
+                if (isGoal)
                 {
                     table += "<tspan style=\"fill: red;\">*</tspan>";
                 }
