@@ -33,7 +33,7 @@ namespace fennotia
         /// This is reset to 0 at the start of each page build. It is then grown by _DrawReportInfos
         /// and read for the header height and the feature-section y.
         /// </summary>
-        public static float CultivatedHeight = 0;
+        public static float AccumulatedHeight = 0;
 
         public  SVGDataInfo SVGData;
         /// <summary>
@@ -95,7 +95,7 @@ namespace fennotia
         public List<string> GenerateSVGData(string jsonString)
         {
             // A fresh SVGDataInfo each call keeps the coordinate shift below from piling up across
-            // calls. It also clears the pontic and missing-tooth cookbooks filled while drawing.
+            // calls. It also clears the pontic and missing-tooth flags set while drawing.
             SVGData = new SVGDataInfo();
             PreProcessingPositionInfo(PreProcessingOffset);
 
@@ -132,14 +132,14 @@ namespace fennotia
             StringBuilder svgDataBuilder = new StringBuilder();
             svgDataBuilder.AppendLine("<svg width=\"2100\" height=\"" + PageHeight + "\" xmlns=\"http://www.w3.org/2000/svg\">");
             // 第一部分 Report info
-            CultivatedHeight = 0;
+            AccumulatedHeight = 0;
             // The report header height is only known after _DrawReportInfos runs, because that
-            // call adds to CultivatedHeight. So the position is recorded first, the body is
+            // call adds to AccumulatedHeight. So the position is recorded first, the body is
             // appended, and the opening <svg> tag is inserted back at that position. Building the
             // tag before the call would read the height left over from the previous step.
             var insertPos = svgDataBuilder.Length;
             svgDataBuilder.Append(_DrawReportInfos(_showCyvaNexLogo));
-            string headerSvgString = $"<svg width=\"2100\" height=\"{CultivatedHeight}\">\n";
+            string headerSvgString = $"<svg width=\"2100\" height=\"{AccumulatedHeight}\">\n";
             svgDataBuilder.Insert(insertPos, headerSvgString);
             svgDataBuilder.AppendLine("</svg>");
 
@@ -148,7 +148,7 @@ namespace fennotia
             svgDataBuilder.Append(_DrawFeaturesReportSvg());
             // The feature section starts where the report header ended, so it moves down by any
             // extraPositionOffset.
-            var resultStr = $"<svg width=\"2100\" height=\"{PageHeight - 200}\" y=\"{CultivatedHeight}\">\n";
+            var resultStr = $"<svg width=\"2100\" height=\"{PageHeight - 200}\" y=\"{AccumulatedHeight}\">\n";
             svgDataBuilder.Insert(insertPos, resultStr);
             svgDataBuilder.AppendLine("</svg>");
 
@@ -163,7 +163,7 @@ namespace fennotia
 
         /// <summary>
         /// Draws the logo, date, title, the right-aligned info box, the patient and user lines, and
-        /// the separator. Adds the header's height to CultivatedHeight.
+        /// the separator. Adds the header's height to AccumulatedHeight.
         /// </summary>
         private string _DrawReportInfos(bool showCyvanexLogo = true)
         {
@@ -271,7 +271,7 @@ namespace fennotia
             svgData += DrawTitle(MarginLeft, 250);
             // The height added here becomes the height of the header <svg> and the y of the
             // feature section in the caller.
-            CultivatedHeight += 600 + extraPositionOffset;
+            AccumulatedHeight += 600 + extraPositionOffset;
             // 4 corner
             svgData += "<path d=\"M " + tableStartPositionX + " " + (currentTableStartPosY + 30) + " v -20 a 20, 20 0, 0, 1, 10, -10 h 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
             svgData += "<path d=\"M " + (tableStartPositionX + boxWidth - 30) + " " + currentTableStartPosY + " h 20 a 20, 20 0, 0, 1, 10, 10 v 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
@@ -663,7 +663,7 @@ namespace fennotia
         /// <summary>
         /// Order matters twice here. Later strings paint over earlier ones, so the tooth image
         /// comes first and markers come after it. DrawMissingTooth and DrawPonticIndicationLine
-        /// fill MissingToothCookbook and PonticCookbook, which _DrawPontic then reads, so both must
+        /// fill MissingToothFlags and PonticFlags, which _DrawPontic then reads, so both must
         /// stay ahead of _DrawPontic.
         /// </summary>
         private string _DrawFeatureView()
@@ -685,7 +685,7 @@ namespace fennotia
 
         /// <summary>
         /// Draws the P icon on teeth that DrawPonticIndicationLine marked as pontic, using the
-        /// cookbook for the chosen view.
+        /// flags for the chosen view.
         /// </summary>
         private string _DrawPontic(bool isReverse = false)
         {
@@ -699,11 +699,11 @@ namespace fennotia
             {
                 var toothIndex = item.Key;
                 var centerPoint = item.Value;
-                // Both cookbooks are indexed for every tooth in the center-point dictionary and
+                // Both flag dictionaries are indexed for every tooth in the center-point dictionary and
                 // must contain each key. They are filled by DrawPonticIndicationLine and
                 // DrawMissingTooth earlier in the same view.
-                var isPonticed = isReverse ? this.SVGData.PonticCookbookReverse[toothIndex] : this.SVGData.PonticCookbook[toothIndex];
-                var isMissingTooth = isReverse ? this.SVGData.MissingToothCookbookReverse[toothIndex] : this.SVGData.MissingToothCookbook[toothIndex];
+                var isPonticed = isReverse ? this.SVGData.PonticFlagsReverse[toothIndex] : this.SVGData.PonticFlags[toothIndex];
+                var isMissingTooth = isReverse ? this.SVGData.MissingToothFlagsReverse[toothIndex] : this.SVGData.MissingToothFlags[toothIndex];
                 if (toothIndex < 30)
                 {
                     if (isPonticed == true)
@@ -1197,7 +1197,7 @@ namespace fennotia
         /// Each character falls in exactly one bucket, so the three counts always add up to
         /// input.Length.
         /// </summary>
-        public void CountLettersAndSpace(string input, out int capitalizedCount, out int lowercaseCount, out int others)
+        public void CountLetterCases(string input, out int capitalizedCount, out int lowercaseCount, out int others)
         {
             capitalizedCount = 0;
             lowercaseCount = 0;
@@ -1301,9 +1301,9 @@ namespace fennotia
             svgResult += "<text x=\"" + x + "\" y=\"" + y + "\" fill=\"rgb(0, 118, 255)\" font-size=\"34\" font-family=\"Inter\" font-weight=\"bold\">" + _EscapeText(_reportData.PatientReportInfoData.PatientName) + "</text>\n";
 
             int upperCnt, lowerCnt, otherCnt;
-            CountLettersAndSpace(_reportData.PatientReportInfoData.PatientName, out upperCnt, out lowerCnt, out otherCnt);
+            CountLetterCases(_reportData.PatientReportInfoData.PatientName, out upperCnt, out lowerCnt, out otherCnt);
 
-            // CountLettersAndSpace returns upper-case, lower-case and other counts in that order.
+            // CountLetterCases returns upper-case, lower-case and other counts in that order.
             // Here they are weighted 25, 21 and 18 to estimate the name's width at font size 34.
             // For example, "Ab Cd" gives 2*25 + 2*21 + 1*18 = 110 after x.
             svgResult += "<text x=\"" + (x + upperCnt * 25 + lowerCnt * 21 + otherCnt * 18) + "\" y=\"" + y + "\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\">" + _EscapeText(Convert.ToString(_reportData.PatientReportInfoData.PatientId)) + "</text>\n";
@@ -1519,7 +1519,7 @@ namespace fennotia
         /// <summary>
         /// A tooth counts as missing when it is neither Tooth1ISO nor Tooth2ISO of any IPR item in
         /// its arch. This includes items whose value is zero. An arch with no IPR items therefore
-        /// marks every one of its teeth missing. The result is also stored in MissingToothCookbook
+        /// marks every one of its teeth missing. The result is also stored in MissingToothFlags
         /// for _DrawPontic.
         /// </summary>
         private string DrawMissingTooth(bool isReverse = false)
@@ -1540,11 +1540,11 @@ namespace fennotia
                 {
                     if (isReverse == true)
                     {
-                        this.SVGData.MissingToothCookbookReverse[SVGData.GetUpperToothNumberList(true)[i]] = true;
+                        this.SVGData.MissingToothFlagsReverse[SVGData.GetUpperToothNumberList(true)[i]] = true;
                     }
                     else
                     {
-                        this.SVGData.MissingToothCookbook[SVGData.GetUpperToothNumberList(false)[i]] = true;
+                        this.SVGData.MissingToothFlags[SVGData.GetUpperToothNumberList(false)[i]] = true;
                     }
 
                     var centerPoint = SVGData.ToothImageCenterPoints[SVGData.GetUpperToothNumberList(false)[i]];
@@ -1573,11 +1573,11 @@ namespace fennotia
                     if (isReverse == true)
                     {
                         centerPoint = SVGData.ToothImageCenterPointsReverse[SVGData.GetLowerToothNumberList(true)[i]];
-                        this.SVGData.MissingToothCookbookReverse[SVGData.GetLowerToothNumberList(true)[i]] = true;
+                        this.SVGData.MissingToothFlagsReverse[SVGData.GetLowerToothNumberList(true)[i]] = true;
                     }
                     else
                     {
-                        this.SVGData.MissingToothCookbook[SVGData.GetLowerToothNumberList(false)[i]] = true;
+                        this.SVGData.MissingToothFlags[SVGData.GetLowerToothNumberList(false)[i]] = true;
                     }
                     resultStr += this._DrawMissIcon(centerPoint.X - 22, centerPoint.Y - 15, 35, 35);
                 }
@@ -1701,7 +1701,7 @@ namespace fennotia
                         centerPoint = SVGData.ToothImageCenterPointsReverse[midToothISO];
                     }
                     if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midToothISO] > 0 || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midToothISO] == true
-                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
+                        || (isReverse ? SVGData.MissingToothFlagsReverse[midToothISO] : SVGData.MissingToothFlags[midToothISO]))
                     {
                         // This moves the line by the same 20 (-15 - 10/2) that _DrawPontic moves a
                         // crowded P icon, so the line still meets the icon.
@@ -1713,17 +1713,17 @@ namespace fennotia
                     result += this.DrawPonticPolyLine(point: centerPoint, target: new System.Numerics.Vector2(centerPoint.X, 1195 - PreProcessingOffset), stageInfo: new System.Numerics.Vector2(ponticReportData.StartStageId, ponticReportData.EndStageId));
                     if (isReverse == true)
                     {
-                        this.SVGData.PonticCookbookReverse[midToothISO] = true;
+                        this.SVGData.PonticFlagsReverse[midToothISO] = true;
                     }
                     else
                     {
-                        this.SVGData.PonticCookbook[midToothISO] = true;
+                        this.SVGData.PonticFlags[midToothISO] = true;
                     }
                 }
                 else
                 {
                     // gapIndex is a tooth number: whichever of the two teeth comes later in list
-                    // order. Its gap point lies between the pair. No cookbook entry is made, so
+                    // order. Its gap point lies between the pair. No flag is set, so
                     // the P icon is drawn here and not by _DrawPontic.
                     int gapIndex = tooth1Index > tooth2Index ? SVGData.GetUpperToothNumberList(isReverse)[tooth1Index] : SVGData.GetUpperToothNumberList(isReverse)[tooth2Index];
                     var centerPoint = SVGData.ToothGapLinePoints[gapIndex];
@@ -1753,18 +1753,18 @@ namespace fennotia
                         centerPoint = SVGData.ToothImageCenterPointsReverse[midToothISO];
                     }
                     if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midToothISO] > 0 || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midToothISO] == true
-                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
+                        || (isReverse ? SVGData.MissingToothFlagsReverse[midToothISO] : SVGData.MissingToothFlags[midToothISO]))
                     {
                         centerPoint += new System.Numerics.Vector2(-15 - offset / 2, -5);
                     }
                     result += this.DrawPonticPolyLine(point: centerPoint, target: new System.Numerics.Vector2(centerPoint.X, 1300 - PreProcessingOffset), stageInfo: new System.Numerics.Vector2(ponticReportData.StartStageId, ponticReportData.EndStageId), false);
                     if (isReverse == true)
                     {
-                        this.SVGData.PonticCookbookReverse[midToothISO] = true;
+                        this.SVGData.PonticFlagsReverse[midToothISO] = true;
                     }
                     else
                     {
-                        this.SVGData.PonticCookbook[midToothISO] = true;
+                        this.SVGData.PonticFlags[midToothISO] = true;
                     }
                 }
                 else

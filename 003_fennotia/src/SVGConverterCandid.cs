@@ -89,7 +89,7 @@ namespace fennotia
         public static float TableMarginTop = 50f;
 
         // 当前生成的报告高度(位移单位)
-        public static float CultivatedHeight = 0f;
+        public static float AccumulatedHeight = 0f;
 
         // SVG数据生成后的预总偏移量
         public static float PreProcessingOffset = 850f;
@@ -293,29 +293,29 @@ namespace fennotia
             page1.AppendLine("<svg width=\"2100\" height=\"" + PageHeight.ToString() +
                              "\" xmlns=\"http://www.w3.org/2000/svg\">");
 
-            // CultivatedHeight is static and shared by every page, so each page resets it to 0
+            // AccumulatedHeight is static and shared by every page, so each page resets it to 0
             // before stacking its bands.
-            CultivatedHeight = 0;
+            AccumulatedHeight = 0;
 
             // The header's outer svg height is known only after _DrawReportInfoForCandid has
-            // raised CultivatedHeight. So the insertion point is taken first and the opening tag
+            // raised AccumulatedHeight. So the insertion point is taken first and the opening tag
             // is inserted there afterwards. Writing the tag before the header would record the
             // height from before the header was measured.
             var headerPos = page1.Length;
             page1.Append(_DrawReportInfoForCandid(_showCyvaNexLogo));
-            page1.Insert(headerPos, $"<svg width=\"2100\" height=\"{CultivatedHeight}\">\n");
+            page1.Insert(headerPos, $"<svg width=\"2100\" height=\"{AccumulatedHeight}\">\n");
             page1.AppendLine("</svg>");
 
-            page1.AppendLine($"<svg width=\"2100\" height=\"{200}\" y=\"{CultivatedHeight}\">");
+            page1.AppendLine($"<svg width=\"2100\" height=\"{200}\" y=\"{AccumulatedHeight}\">");
             page1.Append(_DrawIprIconInfoForCandid());
             page1.AppendLine("</svg>");
-            CultivatedHeight += 200;
+            AccumulatedHeight += 200;
 
             headerPos = page1.Length;
             page1.Append(_DrawIprReportInfoForCandid());
             // Same insert pattern. The chart band has a fixed height of 850, as the lingual and
             // buccal bands do.
-            page1.Insert(headerPos, $"<svg width=\"2100\" height=\"{850}\" y=\"{CultivatedHeight}\">\n");
+            page1.Insert(headerPos, $"<svg width=\"2100\" height=\"{850}\" y=\"{AccumulatedHeight}\">\n");
             page1.AppendLine("</svg>");
 
             // A 60-high band at PageHeight − 60 (2910), so the counter ends on the page's bottom
@@ -331,8 +331,8 @@ namespace fennotia
             page2.AppendLine("<svg width=\"2100\" height=\"" + PageHeight.ToString() +
                              "\" xmlns=\"http://www.w3.org/2000/svg\">");
 
-            CultivatedHeight = 0;
-            var height = CultivatedHeight;
+            AccumulatedHeight = 0;
+            var height = AccumulatedHeight;
             page2.AppendLine($"<svg width=\"2100\" height=\"{PageHeight}\" y=\"{height}\">");
             page2.Append(_DrawFeaturesReportSvg());
             page2.AppendLine("</svg>");
@@ -353,9 +353,9 @@ namespace fennotia
                     pageSvg.AppendLine("<svg width=\"2100\" height=\"" + PageHeight.ToString() +
                                        "\" xmlns=\"http://www.w3.org/2000/svg\">");
 
-                    CultivatedHeight = 0;
+                    AccumulatedHeight = 0;
 
-                    var pageOffsetY = CultivatedHeight;
+                    var pageOffsetY = AccumulatedHeight;
                     pageSvg.AppendLine($"<svg width=\"2100\" height=\"{PageHeight}\" y=\"{pageOffsetY}\">");
                     pageSvg.Append(movementReportSvgList[i]);
                     pageSvg.AppendLine("</svg>");
@@ -463,7 +463,7 @@ namespace fennotia
 
             // The header band is 600 high plus the overflow growth, and the bands below start from
             // here.
-            CultivatedHeight += 600 + extraHeight;
+            AccumulatedHeight += 600 + extraHeight;
             // 绘制辅助线框x
             str += "<path d=\"M " + (actualTableStartAtX + 0).ToString() + " " + (actualTableStartAtY + 30).ToString()
                 + " v -20 a 20, 20 0, 0, 1, 10, -10 h 20\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\"/> \n";
@@ -1002,8 +1002,8 @@ namespace fennotia
         private string _DrawLingualView()
         {
             // Order matters here. The tooth image comes first so the icons paint over it.
-            // DrawMissingTooth and DrawPonticIndicationLine set the MissingToothCookbook and
-            // PonticCookbook flags that _DrawPontic reads, so both must run before it. The flags
+            // DrawMissingTooth and DrawPonticIndicationLine set the MissingToothFlags and
+            // PonticFlags flags that _DrawPontic reads, so both must run before it. The flags
             // are only ever set to true, so later views see every flag set by earlier ones.
             var str = "";
             str += _DrawFeatureTitleForCandid(MarginLeft, 120, "Lingual View");
@@ -1064,9 +1064,9 @@ namespace fennotia
         }
 
         /// <summary>
-        /// Draws the P icon for each tooth flagged in PonticCookbook. When the tooth also has a
+        /// Draws the P icon for each tooth flagged in PonticFlags. When the tooth also has a
         /// bite stop or an attachment, or is missing, the icon shrinks to radius 10 and moves to X
-        /// − 20. Otherwise it is radius 12 at X. Every tooth key must exist in the cookbooks and in
+        /// − 20. Otherwise it is radius 12 at X. Every tooth key must exist in the flag dictionaries and in
         /// the bite-stop and attachment dictionaries, or the indexer throws KeyNotFoundException.
         /// </summary>
         private string _DrawPontic(bool isReverse = false)
@@ -1083,8 +1083,8 @@ namespace fennotia
             {
                 var toothNumber = tooth.Key;
                 var toothCenter = tooth.Value;
-                var pontic = isReverse ? SVGData.PonticCookbookReverse[toothNumber] : SVGData.PonticCookbook[toothNumber];
-                var missingTooth = isReverse ? SVGData.MissingToothCookbookReverse[toothNumber] : SVGData.MissingToothCookbook[toothNumber];
+                var pontic = isReverse ? SVGData.PonticFlagsReverse[toothNumber] : SVGData.PonticFlags[toothNumber];
+                var missingTooth = isReverse ? SVGData.MissingToothFlagsReverse[toothNumber] : SVGData.MissingToothFlags[toothNumber];
 
                 if (toothNumber < 30)
                 {
@@ -1691,7 +1691,7 @@ namespace fennotia
         /// <param name="capitalizedCount">大写字母的个数</param>
         /// <param name="lowercaseCount">小写字母的个数</param>
         /// <param name="others">其他字符的个数</param>
-        public void CountLettersAndSpace(string input, out int capitalizedCount, out int lowercaseCount, out int others)
+        public void CountLetterCases(string input, out int capitalizedCount, out int lowercaseCount, out int others)
         {
             // "others" counts digits, spaces, punctuation and letters without case.
             capitalizedCount = 0;
@@ -1820,7 +1820,7 @@ namespace fennotia
             str = str + "<text x=\"" + x.ToString() + "\" y=\"" + y.ToString() +
                   "\" fill=\"rgb(0, 118, 255)\" font-size=\"34\" font-family=\"Inter\" font-weight=\"bold\">" +
                   SecurityElement.Escape(_reportData.PatientReportInfoData.PatientName) + "</text>\n";
-            CountLettersAndSpace(_reportData.PatientReportInfoData.PatientName, out var pCapital, out var pLower,
+            CountLetterCases(_reportData.PatientReportInfoData.PatientName, out var pCapital, out var pLower,
                 out var pOther);
 
             // Per-character estimates of 25, 21 and 18 for size 34. Example: "Ann Lee" gives 2×25
@@ -2124,11 +2124,11 @@ namespace fennotia
                     // 不包含
                     if (isReverse)
                     {
-                        SVGData.MissingToothCookbookReverse[SVGData.GetUpperToothNumberList(isReverse)[i]] = true;
+                        SVGData.MissingToothFlagsReverse[SVGData.GetUpperToothNumberList(isReverse)[i]] = true;
                     }
                     else
                     {
-                        SVGData.MissingToothCookbook[SVGData.GetUpperToothNumberList(isReverse)[i]] = true;
+                        SVGData.MissingToothFlags[SVGData.GetUpperToothNumberList(isReverse)[i]] = true;
                     }
 
                     var toothCenter = SVGData.ToothImageCenterPoints[SVGData.GetUpperToothNumberList(false)[i]];
@@ -2163,11 +2163,11 @@ namespace fennotia
                     if (isReverse)
                     {
                         toothCenter = SVGData.ToothImageCenterPointsReverse[SVGData.GetLowerToothNumberList(isReverse)[i]];
-                        SVGData.MissingToothCookbookReverse[SVGData.GetLowerToothNumberList(isReverse)[i]] = true;
+                        SVGData.MissingToothFlagsReverse[SVGData.GetLowerToothNumberList(isReverse)[i]] = true;
                     }
                     else
                     {
-                        SVGData.MissingToothCookbook[SVGData.GetLowerToothNumberList(isReverse)[i]] = true;
+                        SVGData.MissingToothFlags[SVGData.GetLowerToothNumberList(isReverse)[i]] = true;
                     }
 
                     str += _DrawMissIcon(toothCenter.X - 22, toothCenter.Y - 15, 35, 35);
@@ -2320,7 +2320,7 @@ namespace fennotia
                     // together.
                     if (_reportData.ToothInfoReport.AttachmentReportInfoData.UpperAttachmentCountDictionary[midToothISO] > 0
                         || _reportData.ToothInfoReport.BiteStopReportInfoData.UpperBiteStopReportDataDictionary[midToothISO]
-                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
+                        || (isReverse ? SVGData.MissingToothFlagsReverse[midToothISO] : SVGData.MissingToothFlags[midToothISO]))
                     {
                         toothCenter += new Vector2(-15 - distance / 2, 0);
                     }
@@ -2336,11 +2336,11 @@ namespace fennotia
                     // own icon.
                     if (isReverse)
                     {
-                        SVGData.PonticCookbookReverse[midToothISO] = true;
+                        SVGData.PonticFlagsReverse[midToothISO] = true;
                     }
                     else
                     {
-                        SVGData.PonticCookbook[midToothISO] = true;
+                        SVGData.PonticFlags[midToothISO] = true;
                     }
                 }
                 else
@@ -2383,7 +2383,7 @@ namespace fennotia
 
                     if (_reportData.ToothInfoReport.AttachmentReportInfoData.LowerAttachmentCountDictionary[midToothISO] > 0
                         || _reportData.ToothInfoReport.BiteStopReportInfoData.LowerBiteStopReportDataDictionary[midToothISO]
-                        || (isReverse ? SVGData.MissingToothCookbookReverse[midToothISO] : SVGData.MissingToothCookbook[midToothISO]))
+                        || (isReverse ? SVGData.MissingToothFlagsReverse[midToothISO] : SVGData.MissingToothFlags[midToothISO]))
                     {
                         toothCenter += new Vector2(-15 - distance / 2, -5);
                     }
@@ -2395,11 +2395,11 @@ namespace fennotia
 
                     if (isReverse)
                     {
-                        SVGData.PonticCookbookReverse[midToothISO] = true;
+                        SVGData.PonticFlagsReverse[midToothISO] = true;
                     }
                     else
                     {
-                        SVGData.PonticCookbook[midToothISO] = true;
+                        SVGData.PonticFlags[midToothISO] = true;
                     }
                 }
                 else

@@ -12,10 +12,10 @@ namespace fennotia
         public List<List<double>> ToothSVGForeImagePathWayPoints;
         public List<List<double>> ToothSVGBackgroundPathWayPoints;
         public List<List<double>> ToothDetailPathWayPoints;
-        public Dictionary<int, bool> PonticCookbook;
-        public Dictionary<int, bool> PonticCookbookReverse;
-        public Dictionary<int, bool> MissingToothCookbook;
-        public Dictionary<int, bool> MissingToothCookbookReverse;
+        public Dictionary<int, bool> PonticFlags;
+        public Dictionary<int, bool> PonticFlagsReverse;
+        public Dictionary<int, bool> MissingToothFlags;
+        public Dictionary<int, bool> MissingToothFlagsReverse;
         public List<int> LineHorizontalTiltExtent;
         public List<int> IprLineHorizontalTextTiltExtent;
         public List<int> UpToothNumberList;

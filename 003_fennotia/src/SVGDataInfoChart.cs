@@ -29,10 +29,10 @@ namespace fennotia
             ToothSVGBackgroundPathWayPoints = new List<List<double>>();
             ToothSVGForeImagePathWayPoints = new List<List<double>>();
             ToothDetailPathWayPoints = new List<List<double>>();
-            PonticCookbook = new Dictionary<int, bool>();
-            PonticCookbookReverse = new Dictionary<int, bool>();
-            MissingToothCookbook = new Dictionary<int, bool>();
-            MissingToothCookbookReverse = new Dictionary<int, bool>();
+            PonticFlags = new Dictionary<int, bool>();
+            PonticFlagsReverse = new Dictionary<int, bool>();
+            MissingToothFlags = new Dictionary<int, bool>();
+            MissingToothFlagsReverse = new Dictionary<int, bool>();
             ToothGapLinePoints = new Dictionary<int, Vector2>();
             ToothGapLinePointsReverse = new Dictionary<int, Vector2>();
             ToothImageCenterPoints = new Dictionary<int, Vector2>();
@@ -84,10 +84,10 @@ namespace fennotia
                 ToothImageLowerCenterOffset[tooth] = new Vector2(15, 0);
                 ToothImageLowerCenterOffsetReverse[tooth] = new Vector2(-15, 0);
 
-                PonticCookbook[tooth] = false;
-                PonticCookbookReverse[tooth] = false;
-                MissingToothCookbook[tooth] = false;
-                MissingToothCookbookReverse[tooth] = false;
+                PonticFlags[tooth] = false;
+                PonticFlagsReverse[tooth] = false;
+                MissingToothFlags[tooth] = false;
+                MissingToothFlagsReverse[tooth] = false;
 
                 // Outline, inner fill and detail are ellipses of four cubic curves each.
                 ToothSVGBackgroundPathWayPoints.Add(EllipsePath(x, y, 40, 65));
