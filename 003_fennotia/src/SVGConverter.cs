@@ -224,9 +224,9 @@ namespace fennotia
             // Both measured entries are always the upper and lower stage strings. With the version
             // shown they sit at indexes 1 and 2; without it, at 0 and 1. Only these two are
             // counted as able to wrap; every other row counts as one line.
-            var needExtraIndex = _showVersion ? 1 : 0;
-            var upperStageLength = SVGConverter._GetLength(infoContentsList[needExtraIndex]);
-            var lowerStageLength = SVGConverter._GetLength(infoContentsList[needExtraIndex + 1]);
+            var upperStageIndex = _showVersion ? 1 : 0;
+            var upperStageLength = SVGConverter._GetLength(infoContentsList[upperStageIndex]);
+            var lowerStageLength = SVGConverter._GetLength(infoContentsList[upperStageIndex + 1]);
 
             var maxRowLen = 0f;
             var itemWidth = 0f;
@@ -283,12 +283,12 @@ namespace fennotia
             svgData += "<path d=\"M " + (tableStartPositionX + 50) + " " + (currentTableStartPosY + maxHeightV) + " L " + (tableStartPositionX + boxWidth - 50) + " " + (currentTableStartPosY + maxHeightV) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
             svgData += "<path d=\"M " + tableStartPositionX + " " + (currentTableStartPosY + 50) + " L " + tableStartPositionX + " " + (currentTableStartPosY + maxHeightV - 50) + "\" fill=\"none\" stroke=\"rgb(209, 213, 219)\" stroke-linejoin=\"round\" stroke-width=\"4\" stroke-dasharray=\"30,30\"/> \n";
 
-            double multilinesHit = 0;
+            double wrappedLinesHeight = 0;
             for (var i = 0; i < infoTipsList.Count; ++i)
             {
                 // Rows step by 56 from the box top, with a 5 padding below the baseline.
                 svgData +=
-                    $"<text x=\"{tableStartPositionX + 50}\" y=\"{currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + BORDER_PADDING + multilinesHit}\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">{infoTipsList[i]}:</text> \n";
+                    $"<text x=\"{tableStartPositionX + 50}\" y=\"{currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + BORDER_PADDING + wrappedLinesHeight}\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">{infoTipsList[i]}:</text> \n";
 
                 // The split uses the same itemWidth as the line count above, so the box height and
                 // the drawn lines agree.
@@ -298,7 +298,7 @@ namespace fennotia
                 {
                     // 除首行外的文字换行
                     svgData +=
-                        $"<g transform=\"translate({tableStartPositionX + labelMaxLen} {currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + multilinesHit + 6.0})\">\n"
+                        $"<g transform=\"translate({tableStartPositionX + labelMaxLen} {currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + wrappedLinesHeight + 6.0})\">\n"
                         + "<text fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\">\n";
                     for (var j = 0; j < contentSplitedStrs.Count; j++)
                     {
@@ -307,11 +307,11 @@ namespace fennotia
                     svgData += "</text>\n</g>\n";
                     // Each wrapped row pushes all later rows down by its extra lines times 56, the
                     // row pitch of 1.4 cell heights.
-                    multilinesHit += (contentSplitedStrs.Count - 1) * (CELL_HEIGHT * 1.4);
+                    wrappedLinesHeight += (contentSplitedStrs.Count - 1) * (CELL_HEIGHT * 1.4);
                 }
                 else
                 {
-                    svgData += $"<text x=\"{tableStartPositionX + labelMaxLen}\" y=\"{currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + BORDER_PADDING + multilinesHit}\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\"> {_EscapeText(infoContentsList[i])}</text> \n";
+                    svgData += $"<text x=\"{tableStartPositionX + labelMaxLen}\" y=\"{currentTableStartPosY + (CELL_HEIGHT * 1.4) * (i + 1) + BORDER_PADDING + wrappedLinesHeight}\" fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\"> {_EscapeText(infoContentsList[i])}</text> \n";
                 }
             }
 
@@ -1722,14 +1722,14 @@ namespace fennotia
                 }
                 else
                 {
-                    // gapIndex is a tooth number: whichever of the two teeth comes later in list
+                    // gapTooth is whichever of the two teeth comes later in list
                     // order. Its gap point lies between the pair. No flag is set, so
                     // the P icon is drawn here and not by _DrawPontic.
-                    int gapIndex = tooth1Index > tooth2Index ? SVGData.GetUpperToothNumberList(isReverse)[tooth1Index] : SVGData.GetUpperToothNumberList(isReverse)[tooth2Index];
-                    var centerPoint = SVGData.ToothGapLinePoints[gapIndex];
+                    int gapTooth = tooth1Index > tooth2Index ? SVGData.GetUpperToothNumberList(isReverse)[tooth1Index] : SVGData.GetUpperToothNumberList(isReverse)[tooth2Index];
+                    var centerPoint = SVGData.ToothGapLinePoints[gapTooth];
                     if (isReverse == true)
                     {
-                        centerPoint = SVGData.ToothGapLinePointsReverse[gapIndex];
+                        centerPoint = SVGData.ToothGapLinePointsReverse[gapTooth];
                     }
                     result += this.DrawPonticPolyLine(point: centerPoint, target: new System.Numerics.Vector2(centerPoint.X, 1195 - PreProcessingOffset), stageInfo: new System.Numerics.Vector2(ponticReportData.StartStageId, ponticReportData.EndStageId));
                     result += this.DrawCircleIcon(centerPoint.X - offset / 2 + 5, centerPoint.Y - offset / 2 + 10, offset + 2, 7.5f, 21, "P");
@@ -1769,11 +1769,11 @@ namespace fennotia
                 }
                 else
                 {
-                    int gapIndex = tooth1Index > tooth2Index ? SVGData.GetLowerToothNumberList(isReverse)[tooth1Index] : SVGData.GetLowerToothNumberList(isReverse)[tooth2Index];
-                    var centerPoint = SVGData.ToothGapLinePoints[gapIndex];
+                    int gapTooth = tooth1Index > tooth2Index ? SVGData.GetLowerToothNumberList(isReverse)[tooth1Index] : SVGData.GetLowerToothNumberList(isReverse)[tooth2Index];
+                    var centerPoint = SVGData.ToothGapLinePoints[gapTooth];
                     if (isReverse == true)
                     {
-                        centerPoint = SVGData.ToothGapLinePointsReverse[gapIndex];
+                        centerPoint = SVGData.ToothGapLinePointsReverse[gapTooth];
                     }
                     result += this.DrawPonticPolyLine(point: centerPoint, target: new System.Numerics.Vector2(centerPoint.X, 1300 - PreProcessingOffset), stageInfo: new System.Numerics.Vector2(ponticReportData.StartStageId, ponticReportData.EndStageId), false);
                     result += this.DrawCircleIcon(centerPoint.X - offset / 2 + 5, centerPoint.Y - offset / 2, offset + 2, 7.5f, 21, "P");
