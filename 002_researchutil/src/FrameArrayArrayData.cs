@@ -42,9 +42,9 @@ namespace research_util{
                     // red X, green Y, blue Z.
                     float l = 10;
                     float w = 0.2f;
-                    result.AppendLine(new Segment3d(o, o + x * l), w * 1, Colorf.Red);
-                    result.AppendLine(new Segment3d(o, o + y * l), w * 1, Colorf.Green);
-                    result.AppendLine(new Segment3d(o, o + z * l), w * 1, Colorf.Blue);
+                    result.AppendLine(new Segment3d(o, o + x * l), w, Colorf.Red);
+                    result.AppendLine(new Segment3d(o, o + y * l), w, Colorf.Green);
+                    result.AppendLine(new Segment3d(o, o + z * l), w, Colorf.Blue);
                 }
             }
             return result.Mesh;
@@ -54,10 +54,10 @@ namespace research_util{
         {
             // Layout: the outer count, one shared inner count, then all frames row by row. Rows of
             // different lengths cannot round-trip.
-            int outterCount = reader.ReadInt32();
+            int outerCount = reader.ReadInt32();
             int innerCount = reader.ReadInt32();
-            List<List<Frame3f>> results = new List<List<Frame3f>>(outterCount);
-            for (int i = 0; i < outterCount; ++i)
+            List<List<Frame3f>> results = new List<List<Frame3f>>(outerCount);
+            for (int i = 0; i < outerCount; ++i)
             {
                 List<Frame3f> innerResults = new List<Frame3f>(innerCount);
                 for (int j=0; j < innerCount; ++j)
@@ -73,18 +73,17 @@ namespace research_util{
 
         public override void Store(ref System.IO.BinaryWriter writer)
         {
-            List<List<Frame3f>> arrarr = Data;
-            int outterCount = arrarr.Count;
+            int outerCount = Data.Count;
             // Only the first row's length is written, so every row must have that length. An empty
             // outer list writes an inner count of zero.
-            int innerCount = outterCount > 0 ? arrarr.First().Count : 0;
-            writer.Write(outterCount);
+            int innerCount = outerCount > 0 ? Data.First().Count : 0;
+            writer.Write(outerCount);
             writer.Write(innerCount);
-            for (int i = 0; i < outterCount; ++i)
+            for (int i = 0; i < outerCount; ++i)
             {
                 for (int j = 0; j < innerCount; ++j)
                 {
-                    gSerialization.Store(arrarr[i][j], writer);
+                    gSerialization.Store(Data[i][j], writer);
                 }
             }
         }

@@ -40,9 +40,9 @@ namespace research_util
                 // green, Z blue.
                 float l = 10;
                 float w = 0.2f;
-                result.AppendLine(new Segment3d(o, o + x * l), w * 1, Colorf.Red);
-                result.AppendLine(new Segment3d(o, o + y * l), w * 1, Colorf.Green);
-                result.AppendLine(new Segment3d(o, o + z * l), w * 1, Colorf.Blue);
+                result.AppendLine(new Segment3d(o, o + x * l), w, Colorf.Red);
+                result.AppendLine(new Segment3d(o, o + y * l), w, Colorf.Green);
+                result.AppendLine(new Segment3d(o, o + z * l), w, Colorf.Blue);
             }
             return result.Mesh;
         }
@@ -62,10 +62,9 @@ namespace research_util
 
         public override void Store(ref System.IO.BinaryWriter writer)
         {
-            List<Frame3f> meshes = Data;
-            writer.Write(meshes.Count);
-            for (int i = 0; i < meshes.Count; i++) {
-                gSerialization.Store(meshes[i], writer);
+            writer.Write(Data.Count);
+            for (int i = 0; i < Data.Count; i++) {
+                gSerialization.Store(Data[i], writer);
             }
         }
     }

@@ -4,6 +4,6 @@ namespace research_util;
 /// The string is a directory holding one cache file per module name.
 /// </summary>
 public interface IRestorable {
-    void Save(string file);
-    void Load(string file);
+    void Save(string path);
+    void Load(string path);
 }

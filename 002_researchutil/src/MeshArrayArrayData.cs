@@ -44,10 +44,10 @@ namespace research_util
         {
             // Layout matches Store: the outer count, one shared inner count, then every mesh row
             // by row.
-            int outterCount = reader.ReadInt32();
+            int outerCount = reader.ReadInt32();
             int innerCount = reader.ReadInt32();
             List<List<DMesh3>> results = new List<List<DMesh3>>();
-            for (int i = 0; i < outterCount; i++) {
+            for (int i = 0; i < outerCount; i++) {
                 var list = new List<DMesh3>();
                 for (int k = 0; k < innerCount; ++k)
                 {
@@ -62,18 +62,17 @@ namespace research_util
 
         public override void Store(ref System.IO.BinaryWriter writer)
         {
-            List<List<DMesh3>> arrarr = Data;
-            int outterCount = arrarr.Count;
+            int outerCount = Data.Count;
             // Only the first row's length is written, so every row must have that length. An empty
             // outer list writes an inner count of zero.
-            int innerCount = outterCount > 0 ? arrarr.First().Count : 0;
-            writer.Write(outterCount);
+            int innerCount = outerCount > 0 ? Data.First().Count : 0;
+            writer.Write(outerCount);
             writer.Write(innerCount);
-            for (int i = 0; i < outterCount; ++i) {
+            for (int i = 0; i < outerCount; ++i) {
                 for (int j = 0; j < innerCount; j++)
                 {
                     // Writes a copy of each stored mesh, not the stored mesh itself.
-                    gSerialization.Store(new DMesh3(arrarr[i][j], true, true, true), writer);
+                    gSerialization.Store(new DMesh3(Data[i][j], true, true, true), writer);
                 }
             }
         }

@@ -52,10 +52,9 @@ namespace research_util
 
         public override void Store(ref System.IO.BinaryWriter writer)
         {
-            List<DMesh3> meshes = Data;
-            writer.Write(meshes.Count);
-            for (int i = 0; i < meshes.Count; i++) {
-                gSerialization.Store(meshes[i], writer);
+            writer.Write(Data.Count);
+            for (int i = 0; i < Data.Count; i++) {
+                gSerialization.Store(Data[i], writer);
             }
         }
     }

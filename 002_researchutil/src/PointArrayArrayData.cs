@@ -45,9 +45,9 @@ namespace research_util
         {
             // Layout: the outer count, then for each list its own count followed by its points, as
             // Store writes them.
-            int outterCount = reader.ReadInt32();
-            List<List<Vector3d>> results = new List<List<Vector3d>>(outterCount);
-            for (int i = 0; i < outterCount; ++i)
+            int outerCount = reader.ReadInt32();
+            List<List<Vector3d>> results = new List<List<Vector3d>>(outerCount);
+            for (int i = 0; i < outerCount; ++i)
             {
                 int innerCount = reader.ReadInt32();
                 List<Vector3d> innerResults = new List<Vector3d>(innerCount);
@@ -64,15 +64,14 @@ namespace research_util
 
         public override void Store(ref System.IO.BinaryWriter writer)
         {
-            List<List<Vector3d>> arrarr = Data;
-            int outterCount = arrarr.Count;
-            writer.Write(outterCount);
-            for (int i = 0; i < outterCount; ++i)
+            int outerCount = Data.Count;
+            writer.Write(outerCount);
+            for (int i = 0; i < outerCount; ++i)
             {
-                writer.Write(arrarr[i].Count);
-                for (int j = 0; j < arrarr[i].Count; ++j)
+                writer.Write(Data[i].Count);
+                for (int j = 0; j < Data[i].Count; ++j)
                 {
-                    gSerialization.Store(arrarr[i][j], writer);
+                    gSerialization.Store(Data[i][j], writer);
                 }
             }
         }

@@ -43,7 +43,7 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
         }
     }
 
-    public void SetOuptut(string data_name, object data) {
+    public void SetOutput(string data_name, object data) {
         if ( !PipelineOutputDataItems.ContainsKey(data_name) ) {
             PipelineOutputDataItems.Add(data_name, ResearchDataUtil.Create(data));
         }
@@ -189,9 +189,8 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
     }
 
     // use each module name as a filename to save cache result
-    public void Load(string file) {
+    public void Load(string path) {
         // load module result from path
-        var path = file;
         // The path is a directory, and each cache file is named after its module, so modules with
         // equal names share one file.
         for ( int k = 0; k < Modules.Count; ++k ) {
@@ -217,8 +216,7 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
         }
     }
 
-    public void Save(string file) {
-        var path = file;
+    public void Save(string path) {
         if ( !Directory.Exists(path) )
             Directory.CreateDirectory(path);
 

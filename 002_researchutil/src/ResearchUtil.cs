@@ -80,10 +80,10 @@ public class ResearchUtil {
                     var poly_mesh = new DMesh3();
                     poly_gen.MakeMesh(poly_mesh);
                     MeshTransforms.Scale(poly_mesh, scale_ratio);
-                    var mesh_extude = new MeshExtrudeMesh(poly_mesh);
+                    var mesh_extrude = new MeshExtrudeMesh(poly_mesh);
                     // Thickness is applied after scaling, so scale_ratio does not shrink it.
-                    mesh_extude.ExtrudedPositionF = (v, n, vid) => v + thickness * n;
-                    mesh_extude.Extrude();
+                    mesh_extrude.ExtrudedPositionF = (v, n, vid) => v + thickness * n;
+                    mesh_extrude.Extrude();
                     // The offset comes after scaling, so letters sit 7 units apart whatever
                     // scale_ratio is: "AB" places letters at x = 0 and 7.
                     MeshTransforms.Translate(poly_mesh, Vector3d.AxisX * LETTER_GAP * k);
