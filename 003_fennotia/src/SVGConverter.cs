@@ -130,7 +130,7 @@ namespace fennotia
             var totalPageCount = 1;
             var currentPageCount = 1;
             StringBuilder svgDataBuilder = new StringBuilder();
-            svgDataBuilder.AppendLine("<svg width=\"2100\" height=\"" + PageHeight + "\" xmlns=\"http://www.w3.org/2000/svg\">");
+            svgDataBuilder.AppendLine("<svg width=\"" + PageWidth + "\" height=\"" + PageHeight + "\" xmlns=\"http://www.w3.org/2000/svg\">");
             // 第一部分 Report info
             AccumulatedHeight = 0;
             // The report header height is only known after _DrawReportInfos runs, because that
@@ -139,7 +139,7 @@ namespace fennotia
             // tag before the call would read the height left over from the previous step.
             var insertPos = svgDataBuilder.Length;
             svgDataBuilder.Append(_DrawReportInfos(_showCyvaNexLogo));
-            string headerSvgString = $"<svg width=\"2100\" height=\"{AccumulatedHeight}\">\n";
+            string headerSvgString = $"<svg width=\"{PageWidth}\" height=\"{AccumulatedHeight}\">\n";
             svgDataBuilder.Insert(insertPos, headerSvgString);
             svgDataBuilder.AppendLine("</svg>");
 
@@ -148,7 +148,7 @@ namespace fennotia
             svgDataBuilder.Append(_DrawFeaturesReportSvg());
             // The feature section starts where the report header ended, so it moves down by any
             // extraPositionOffset.
-            var resultStr = $"<svg width=\"2100\" height=\"{PageHeight - 200}\" y=\"{AccumulatedHeight}\">\n";
+            var resultStr = $"<svg width=\"{PageWidth}\" height=\"{PageHeight - 200}\" y=\"{AccumulatedHeight}\">\n";
             svgDataBuilder.Insert(insertPos, resultStr);
             svgDataBuilder.AppendLine("</svg>");
 
@@ -408,7 +408,7 @@ namespace fennotia
             svgData += _DrawIprTitle(MarginLeft, 60);
 
             var legendWidth = 1260;
-            svgData += _DrawIprLegendIcons(legendWidth, 5, 2000 - legendWidth, _supportSpaceFeature ? 150 : 85, 4f, 20f, 20f);
+            svgData += _DrawIprLegendIcons(legendWidth, 5, PageWidth - MarginLeft - legendWidth, _supportSpaceFeature ? 150 : 85, 4f, 20f, 20f);
             return svgData;
         }
 
@@ -554,7 +554,7 @@ namespace fennotia
             var resultSvg = "";
             var offset = 0;
 
-            var infoSvgData = $"<svg width=\"2100\" height=\"220\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+            var infoSvgData = $"<svg width=\"{PageWidth}\" height=\"220\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
             var titleStr = _supportSpaceFeature ? "IPR and Spaces Report" : "IPR Report";
             infoSvgData += _DrawFeatureTitle(MarginLeft, 60, titleStr);
             // The legend box runs from 720 to 720 + 1280 = 2000, which ends at PageWidth -
@@ -566,7 +566,7 @@ namespace fennotia
 
             // The chart band starts right below the 220 header band. Its points were already moved
             // up by PreProcessingOffset, so this nested y only places the band.
-            var imgSvgString = $"<svg width=\"2100\" height=\"850\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
+            var imgSvgString = $"<svg width=\"{PageWidth}\" height=\"850\" y=\"{offset}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
             imgSvgString += _DrawFeatureView() + "</svg>\n";
             offset += 850;
             resultSvg += imgSvgString;
@@ -583,7 +583,7 @@ namespace fennotia
             string pageCountInfoStr = "";
             if (EnablePageCounting)
             {
-                pageCountInfoStr += "<svg width=\"2100\" height=\"" + height + "\" y=\"" + y + "\" xmlns=\"http://www.w3.org/2000/svg\">\n";
+                pageCountInfoStr += "<svg width=\"" + PageWidth + "\" height=\"" + height + "\" y=\"" + y + "\" xmlns=\"http://www.w3.org/2000/svg\">\n";
                 pageCountInfoStr += "<text x=\"" + (PageWidth - MarginLeft) + "\" y=\"" + (30) + "\" fill=\"black\" font-size=\"30\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"end\">"
                                   + "CyvaNex Export Report - " + currentPage + " / " + totalPages
                                   ;

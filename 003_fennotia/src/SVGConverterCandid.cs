@@ -290,7 +290,7 @@ namespace fennotia
 
             var page1 = new StringBuilder();
 
-            page1.AppendLine("<svg width=\"2100\" height=\"" + PageHeight.ToString() +
+            page1.AppendLine("<svg width=\"" + PageWidth.ToString() + "\" height=\"" + PageHeight.ToString() +
                              "\" xmlns=\"http://www.w3.org/2000/svg\">");
 
             // AccumulatedHeight is static and shared by every page, so each page resets it to 0
@@ -303,10 +303,10 @@ namespace fennotia
             // height from before the header was measured.
             var headerPos = page1.Length;
             page1.Append(_DrawReportInfoForCandid(_showCyvaNexLogo));
-            page1.Insert(headerPos, $"<svg width=\"2100\" height=\"{AccumulatedHeight}\">\n");
+            page1.Insert(headerPos, $"<svg width=\"{PageWidth}\" height=\"{AccumulatedHeight}\">\n");
             page1.AppendLine("</svg>");
 
-            page1.AppendLine($"<svg width=\"2100\" height=\"{200}\" y=\"{AccumulatedHeight}\">");
+            page1.AppendLine($"<svg width=\"{PageWidth}\" height=\"200\" y=\"{AccumulatedHeight}\">");
             page1.Append(_DrawIprIconInfoForCandid());
             page1.AppendLine("</svg>");
             AccumulatedHeight += 200;
@@ -315,7 +315,7 @@ namespace fennotia
             page1.Append(_DrawIprReportInfoForCandid());
             // Same insert pattern. The chart band has a fixed height of 850, as the lingual and
             // buccal bands do.
-            page1.Insert(headerPos, $"<svg width=\"2100\" height=\"{850}\" y=\"{AccumulatedHeight}\">\n");
+            page1.Insert(headerPos, $"<svg width=\"{PageWidth}\" height=\"850\" y=\"{AccumulatedHeight}\">\n");
             page1.AppendLine("</svg>");
 
             // A 60-high band at PageHeight − 60 (2910), so the counter ends on the page's bottom
@@ -328,12 +328,12 @@ namespace fennotia
 
             var page2 = new StringBuilder();
 
-            page2.AppendLine("<svg width=\"2100\" height=\"" + PageHeight.ToString() +
+            page2.AppendLine("<svg width=\"" + PageWidth.ToString() + "\" height=\"" + PageHeight.ToString() +
                              "\" xmlns=\"http://www.w3.org/2000/svg\">");
 
             AccumulatedHeight = 0;
             var height = AccumulatedHeight;
-            page2.AppendLine($"<svg width=\"2100\" height=\"{PageHeight}\" y=\"{height}\">");
+            page2.AppendLine($"<svg width=\"{PageWidth}\" height=\"{PageHeight}\" y=\"{height}\">");
             page2.Append(_DrawFeaturesReportSvg());
             page2.AppendLine("</svg>");
 
@@ -350,13 +350,13 @@ namespace fennotia
                     // 生成的数据
                     var pageSvg = new StringBuilder();
 
-                    pageSvg.AppendLine("<svg width=\"2100\" height=\"" + PageHeight.ToString() +
+                    pageSvg.AppendLine("<svg width=\"" + PageWidth.ToString() + "\" height=\"" + PageHeight.ToString() +
                                        "\" xmlns=\"http://www.w3.org/2000/svg\">");
 
                     AccumulatedHeight = 0;
 
                     var pageOffsetY = AccumulatedHeight;
-                    pageSvg.AppendLine($"<svg width=\"2100\" height=\"{PageHeight}\" y=\"{pageOffsetY}\">");
+                    pageSvg.AppendLine($"<svg width=\"{PageWidth}\" height=\"{PageHeight}\" y=\"{pageOffsetY}\">");
                     pageSvg.Append(movementReportSvgList[i]);
                     pageSvg.AppendLine("</svg>");
                     // Movement pages follow the two fixed pages, so the first of them is numbered
@@ -619,7 +619,7 @@ namespace fennotia
             var frameOffset = 1260;
             // The frame runs from 1260 to 2000 (PageWidth − MarginLeft). A height of 150 holds
             // both legend rows, and 85 holds only the IPR row.
-            str += _DrawIprLegendIconsForCandid(frameOffset, 5, 2000 - frameOffset, _supportSpaceFeature ? 150 : 85);
+            str += _DrawIprLegendIconsForCandid(frameOffset, 5, PageWidth - MarginLeft - frameOffset, _supportSpaceFeature ? 150 : 85);
 
             return str;
         }
@@ -857,7 +857,7 @@ namespace fennotia
             if (_enablePageTitle)
             {
                 // 绘制标题
-                str += "<svg width=\"2100\" height=\"170\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+                str += "<svg width=\"" + PageWidth.ToString() + "\" height=\"170\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                 str += DrawDate(PageWidth - MarginLeft, 30);
                 str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 160.ToString() +
                       "\" fill=\"black\" font-size=\"48\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
@@ -868,7 +868,7 @@ namespace fennotia
             else
             {
                 // 绘制标题
-                str += "<svg width=\"2100\" height=\"100\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+                str += "<svg width=\"" + PageWidth.ToString() + "\" height=\"100\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                 str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 80.ToString() +
                       "\" fill=\"black\" font-size=\"48\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
                 str += "Tooth Movement Report";
@@ -881,7 +881,7 @@ namespace fennotia
             curY -= 40;
 
             // 绘制Features
-            str += $"<svg width=\"2100\" height=\"220\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+            str += $"<svg width=\"{PageWidth}\" height=\"220\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
 
             str += _DrawFeatureTitleForCandid(MarginLeft, 60, "Features");
             str += _DrawFeatureLegendIcons(700, 5, 1300f, 180);
@@ -889,12 +889,12 @@ namespace fennotia
             curY += 220;
 
             // 绘制Lingual
-            str += $"<svg width=\"2100\" height=\"850\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
+            str += $"<svg width=\"{PageWidth}\" height=\"850\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
             str += _DrawLingualView();
             str += "</svg>\n";
             curY += 850;
 
-            str += $"<svg width=\"2100\" height=\"850\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
+            str += $"<svg width=\"{PageWidth}\" height=\"850\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
             str += _DrawBuccalView();
             str += "</svg>\n";
 
@@ -907,7 +907,7 @@ namespace fennotia
             var str = "";
             if (EnablePageCounting)
             {
-                str = str + $"<svg width=\"2100\" height=\"{height}\" y=\"{y}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
+                str = str + $"<svg width=\"{PageWidth}\" height=\"{height}\" y=\"{y}\" xmlns=\"http://www.w3.org/2000/svg\">\n";
                 // Right-aligned at PageWidth − MarginLeft (2000). Nothing is drawn when counting
                 // is off.
                 str = str + "<text x=\"" + (PageWidth - MarginLeft).ToString() + "\" y=\"" + 30.ToString() +
@@ -2586,14 +2586,14 @@ namespace fennotia
 
                 if (curDataList[i].UpperData != null && curDataList[i].LowerData != null)
                 {
-                    str += $"<svg width=\"2100\" height=\"910\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+                    str += $"<svg width=\"{PageWidth}\" height=\"910\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                     str += _DrawSingleTable(curDataList[i], 1900, 420, true);
                     str += "</svg> \n";
                     curY += 910;
                 }
                 else
                 {
-                    str += $"<svg width=\"2100\" height=\"490\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+                    str += $"<svg width=\"{PageWidth}\" height=\"490\" y=\"{curY}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
                     str += _DrawSingleTable(curDataList[i], 1900, 420, false);
                     str += "</svg> \n";
                     curY += 490;
@@ -2692,7 +2692,7 @@ namespace fennotia
             // # 移动报告绘制之前，绘制Title，绘制的方式为
             var str = "";
 
-            str += "<svg width=\"2100\" height=\"170\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+            str += "<svg width=\"" + PageWidth.ToString() + "\" height=\"170\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
 
             if (isShowCyvanexLogo)
             {
@@ -2715,7 +2715,7 @@ namespace fennotia
         private string _DrawToothMovementTail(float y)
         {
             var str = "";
-            str += $"<svg width=\"2100\" height=\"100\" y=\"{y}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
+            str += $"<svg width=\"{PageWidth}\" height=\"100\" y=\"{y}\" xmlns=\"http://www.w3.org/2000/svg\"> \n";
             str = str + "<text x=\"" + MarginLeft.ToString() + "\" y=\"" + 40.ToString() +
                   "\" fill=\"black)\" font-size=\"32\" font-family=\"Inter\" font-weight=\"bold\" text-anchor=\"start\">";
             str += "<tspan style=\"fill: red;\">* </tspan>";
