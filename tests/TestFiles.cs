@@ -22,7 +22,7 @@ namespace tests
             }
         }
 
-        public static string SampleReport => Path.Combine(RepoRoot, "001_reportpipeline", "sample", "report.json");
+        public static string SampleReport => Path.Combine(RepoRoot, "src", "report_pipeline_test", "sample", "report.json");
 
         public const string OcrAFont = "/usr/share/fonts/truetype/ocr-a/OCRA.ttf";
 
