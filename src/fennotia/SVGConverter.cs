@@ -205,7 +205,7 @@ namespace fennotia
             var CELL_WIDTH = 40;
             var MAX_WIDTH = 900;
             var TABLE_MARGIN_TOP = -20;
-            var IPR_LOWER_LINE_POS = LowerLinePos;
+            var LOWER_LINE_POS = LowerLinePos;
 
             var labelMaxLen = SVGConverter._GetLongestLength(infoTipsList);
             var headerMaxLen = SVGConverter._GetLongestLength(infoContentsList);
@@ -256,11 +256,11 @@ namespace fennotia
             // 4 borders
             var tableStartPositionX = PageWidth - MarginLeft - boxWidth;
             // 额外高度
-            IPR_LOWER_LINE_POS += extraPositionOffset;
+            LOWER_LINE_POS += extraPositionOffset;
 
-            // The offset puts the box bottom at IPR_LOWER_LINE_POS + 20, since start + maxHeightV
+            // The offset puts the box bottom at LOWER_LINE_POS + 20, since start + maxHeightV
             // = line - height + 20 + height. Its top grows upward as rows are added.
-            var currentTableStartPosY = IPR_LOWER_LINE_POS - maxHeightV + CELL_HEIGHT/2;
+            var currentTableStartPosY = LOWER_LINE_POS - maxHeightV + CELL_HEIGHT/2;
 
             if(showCyvanexLogo)
             {
@@ -316,19 +316,19 @@ namespace fennotia
             }
 
             // Title
-            svgData += DrawPatientNameAndId(MarginLeft, IPR_LOWER_LINE_POS - 90);
+            svgData += DrawPatientNameAndId(MarginLeft, LOWER_LINE_POS - 90);
             // user info
             if(_showUserName)
             {
-                svgData += DrawUserIcon(MarginLeft, IPR_LOWER_LINE_POS - 60, 16);
+                svgData += DrawUserIcon(MarginLeft, LOWER_LINE_POS - 60, 16);
             }
             if (_showUserAccount && !String.IsNullOrWhiteSpace(_reportData.PatientReportInfoData.UserAccount))
             {
                 // With the user name shown, the mail line sits at the lower line and the name sits
                 // 60 above it. Without the name, the mail line takes the name's slot.
-                svgData += DrawMailIcon(MarginLeft, IPR_LOWER_LINE_POS - (_showUserName ? 0 : 60), 32, 4);
+                svgData += DrawMailIcon(MarginLeft, LOWER_LINE_POS - (_showUserName ? 0 : 60), 32, 4);
             }
-            svgData += DrawSeparateLine(MarginLeft, IPR_LOWER_LINE_POS + 100, PageWidth - MarginLeft * 2, 3, true, 6, 6);
+            svgData += DrawSeparateLine(MarginLeft, LOWER_LINE_POS + 100, PageWidth - MarginLeft * 2, 3, true, 6, 6);
 
             return svgData;
         }

@@ -501,11 +501,11 @@ namespace fennotia
                        ":</text> \n";
                 var valueStr = tableConfigValue[i];
 
-                var ret = _SplitStringByMaxLength(valueStr, textMaxWidth);
+                var lines = _SplitStringByMaxLength(valueStr, textMaxWidth);
 
 
                 // 不折叠，啥都不干
-                if (ret.Count <= 1)
+                if (lines.Count <= 1)
                 {
                     str += "<text x=\"" + (actualTableStartAtX + maximumLengthOfName).ToString() + "\" y=\"" +
                            (actualTableStartAtY + singleRowHeight * 1.4 * (i + 1) + borderPadding + yDiff)
@@ -518,16 +518,16 @@ namespace fennotia
                 // 折叠则将内容改变
                 str += $"<g transform=\"translate({actualTableStartAtX + maximumLengthOfName} {actualTableStartAtY + singleRowHeight * 1.4 * (i + 1) + yDiff + 6})\">\n"
                     + "<text fill=\"rgb(156, 163, 175)\" font-size=\"30\" font-family=\"Inter\" font-weight=\"normal\" text-anchor=\"start\">\n";
-                for (var j = 0; j < ret.Count; j++)
+                for (var j = 0; j < lines.Count; j++)
                 {
                     // Tspan y values are relative to the translated group, so the lines stack from
                     // the row's own baseline.
-                    str += $"<tspan x=\"0\" y=\"{j * singleRowHeight * 1.4}\">{SecurityElement.Escape(ret[j])}</tspan>\n";
+                    str += $"<tspan x=\"0\" y=\"{j * singleRowHeight * 1.4}\">{SecurityElement.Escape(lines[j])}</tspan>\n";
                 }
 
                 str += "</text>\n</g>\n";
                 // Each extra wrapped line pushes all later rows down another 56.
-                yDiff += (ret.Count - 1) * singleRowHeight * 1.4;
+                yDiff += (lines.Count - 1) * singleRowHeight * 1.4;
             }
 
             str += _DrawPatientNameAndId(MarginLeft, lowerLineY - 90);

@@ -179,8 +179,8 @@ namespace research_util
                     {
                         // The last module's "mesh" output is written to the path held in the
                         // case's "output_file" entry.
-                        var lastModule = pipeline.GetLastResearchModule().GetOutput("mesh") as DMesh3;
-                        ResearchCLIUtil.WriteMesh(caseData.OutputData["output_file"], lastModule);
+                        var lastMesh = pipeline.GetLastResearchModule().GetOutput("mesh") as DMesh3;
+                        ResearchCLIUtil.WriteMesh(caseData.OutputData["output_file"], lastMesh);
                     }
 
                     // export caches for later time saving

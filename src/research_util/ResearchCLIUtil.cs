@@ -96,11 +96,11 @@ namespace research_util
         /// </summary>
         public static string GetArgumentValue(Dictionary<string, string> arguments, string argName, bool allowEmpty = false)
         {
-            string dirkey = "--" + argName;
-            if (allowEmpty && !arguments.ContainsKey(dirkey))
+            string key = "--" + argName;
+            if (allowEmpty && !arguments.ContainsKey(key))
                 return "";
 
-            return arguments[dirkey];
+            return arguments[key];
         }
 
 

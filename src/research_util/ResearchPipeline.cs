@@ -139,7 +139,7 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
         var visual_modules = VisualizeOnlyLastModule ? Modules.GetRange(Modules.Count - 1, 1) : Modules;
 
         var ocra_font = ResearchResource.GetOCRAExtFont();
-        double letter_gap = 20;
+        double block_gap = 20;
         var visual_mesh = new DMesh3(true);
         visual_mesh.EnableVertexColors(Colorf.White);
 
@@ -170,9 +170,9 @@ public abstract class ResearchPipeline : IExecutable, IVisualizable, IRestorable
             var visual_mesh_right = visual_mesh.CachedBounds.Max.x;
             var this_mesh_center = new_mesh.CachedBounds.Center.x;
             var this_mesh_width = new_mesh.CachedBounds.Width;
-            // The left edge of this block lands letter_gap (20) to the right of everything placed
+            // The left edge of this block lands block_gap (20) to the right of everything placed
             // so far: with a right edge at 100 and a width of 40, its centre moves to 140.
-            MeshTransforms.Translate(new_mesh, (visual_mesh_right + letter_gap + this_mesh_width / 2 - this_mesh_center) * Vector3d.AxisX);
+            MeshTransforms.Translate(new_mesh, (visual_mesh_right + block_gap + this_mesh_width / 2 - this_mesh_center) * Vector3d.AxisX);
             MeshEditor.Append(visual_mesh, new_mesh);
             
             valid_visual_count++;
